@@ -95,7 +95,7 @@ namespace PELLERIA.TransmissionService.Windows.Service
         private void InitializeComponent()
         {
             _serviceController = new ServiceController();
-            ServiceName = "PELLERIATransmissionService";
+            ServiceName = "TransmissionService";
         }
     }
 }
