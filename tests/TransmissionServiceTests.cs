@@ -212,4 +212,97 @@ public class TransmissionServiceTests : IDisposable
         new Service().Start();
         Assert.Contains(log, line => line.StartsWith("Error") && line.Contains("Unable to start the service") && line.Contains("FormatException"));
     }
+
+    /// <summary>A plain SMTP listener on 127.0.0.1 that keeps each mail's data; it offers no STARTTLS.</summary>
+    static int SmtpServer(List<string> received)
+    {
+        TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+        server.Start();
+        new Thread(() =>
+        {
+            while (true)
+                using (TcpClient client = server.AcceptTcpClient())
+                {
+                    StreamReader reader = new StreamReader(client.GetStream());
+                    StreamWriter writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" };
+                    writer.WriteLine("220 localhost");
+                    string line, data = null;
+                    while ((line = reader.ReadLine()) != null && !line.StartsWith("QUIT"))
+                    {
+                        if (data == null)
+                        {
+                            data = line.StartsWith("DATA") ? "" : null;
+                            writer.WriteLine(data == null ? "250 OK" : "354 Go ahead");
+                        }
+                        else if (line == ".")
+                        {
+                            lock (received) received.Add(data);
+                            data = null;
+                            writer.WriteLine("250 OK");
+                        }
+                        else data += line + "\n";
+                    }
+                    writer.WriteLine("221 Bye");
+                }
+        }) { IsBackground = true }.Start();
+        return ((IPEndPoint)server.LocalEndpoint).Port;
+    }
+
+    [Fact]
+    public void MailCarriesTheDocumentAsAnAttachment()
+    {
+        List<string> received = new List<string>();
+        Configure(outbox, "mailto:archive@localhost", smtpPort: SmtpServer(received));
+        File.WriteAllText(Path.Combine(outbox, "a.txt"), "mailed document");
+        BackgroundWorker worker;
+        RunWorkerCompletedEventArgs[] done = RunJob(out worker);
+
+        WaitFor(() => Directory.GetFiles(outbox).Length == 0 && RecordingModule.Calls.Count == 2);
+        worker.CancelAsync();
+        string mail = Assert.Single(received);
+        Assert.Contains("Subject: a.txt", mail);
+        Assert.Contains("archive@localhost", mail);
+        Assert.Contains("name=a.txt", mail);
+        Assert.Contains(Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("mailed document")), mail);
+        Assert.Equal(new[] { "Pre SmtpClient System.Net.Mail.MailMessage", "Post SmtpClient System.Net.Mail.MailMessage" }, RecordingModule.Calls);
+        WaitFor(() => done[0] != null);
+    }
+
+    [Fact]
+    public void SecureMailToAPlainServerIsLoggedAndTheDocumentStays()
+    {
+        List<string> received = new List<string>();
+        Configure(outbox, "mailto:archive@localhost", smtpPort: SmtpServer(received), ssl: true);
+        File.WriteAllText(Path.Combine(outbox, "a.txt"), "document");
+        BackgroundWorker worker;
+        RunWorkerCompletedEventArgs[] done = RunJob(out worker);
+
+        WaitFor(() => { lock (log) return log.Exists(line => line.StartsWith("Error") && line.Contains("a.txt")); });
+        worker.CancelAsync();
+        Assert.True(File.Exists(Path.Combine(outbox, "a.txt")));
+        Assert.Empty(received);
+        Assert.Equal(new[] { "SSMTPPre SmtpClient System.Net.Mail.MailMessage" }, RecordingModule.Calls);
+        WaitFor(() => done[0] != null);
+    }
+
+    /// <summary>build.sh starts sshd on 127.0.0.1 and hands its test account on in SFTP_DESTINATION.</summary>
+    [Fact]
+    public void SftpUploadsTheDocumentIntoTheFolder()
+    {
+        string destination = Environment.GetEnvironmentVariable("SFTP_DESTINATION");
+        Assert.NotNull(destination);
+        string name = Guid.NewGuid().ToString("N") + ".txt";
+        string remotePath = new Uri(destination).AbsolutePath + "/" + name;
+        Configure(outbox, destination);
+        File.WriteAllText(Path.Combine(outbox, name), "uploaded document");
+        BackgroundWorker worker;
+        RunWorkerCompletedEventArgs[] done = RunJob(out worker);
+
+        WaitFor(() => Directory.GetFiles(outbox).Length == 0 && RecordingModule.Calls.Count == 2);
+        worker.CancelAsync();
+        Assert.Equal("uploaded document", File.ReadAllText(remotePath));
+        Assert.Equal(new[] { "SFTPPre SftpClient " + remotePath, "SFTPPost SftpClient " + remotePath }, RecordingModule.Calls);
+        File.Delete(remotePath);
+        WaitFor(() => done[0] != null);
+    }
 }

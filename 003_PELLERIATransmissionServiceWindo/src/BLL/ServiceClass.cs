@@ -3,9 +3,11 @@ using System.ComponentModel;
 using System.Configuration;
 using System.IO;
 using System.Net;
+using System.Net.Mail;
 using System.Threading;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using PELLERIA.FACConsole.TransmissionService.CustomProcessModule.TS.Interfaces;
+using Renci.SshNet;
 
 namespace PELLERIA.TransmissionService.BLL.TS
 {
@@ -68,14 +70,55 @@ namespace PELLERIA.TransmissionService.BLL.TS
             e.Cancel = true;
         }
 
+        /// <summary>
+        /// Sends one document by the kind of delivery that the destination names: mailto: (SMTP,
+        /// secure when the mail settings enable SSL), sftp:// or else HTTP(S), each through the
+        /// module's hook pair for it.
+        /// </summary>
         private void Transmit(string document)
         {
             string transmissionID = Path.GetFileName(document);
-            using (WebClient client = new WebClient())
+            if (_destination.StartsWith("mailto:", StringComparison.OrdinalIgnoreCase))
             {
-                byte[] response = client.UploadFile(_destination, document);
-                _customProcessing.HTTPSPreProcessing(response, transmissionID);
-                _customProcessing.HTTPSPostProcessing(response, transmissionID);
+                using (SmtpClient client = new SmtpClient())
+                using (MailMessage message = new MailMessage())
+                {
+                    message.To.Add(_destination.Substring("mailto:".Length));
+                    message.Subject = transmissionID;
+                    // Mono sends no mail with attachments and a null body.
+                    message.Body = "";
+                    message.Attachments.Add(new Attachment(document));
+                    bool secure = client.EnableSsl;
+                    if (secure) _customProcessing.SSMTPPreProcessing(client, message);
+                    else _customProcessing.PreProcessing(client, message);
+                    client.Send(message);
+                    if (secure) _customProcessing.SSMTPPostProcessing(client, message);
+                    else _customProcessing.PostProcessing(client, message);
+                }
+            }
+            else if (_destination.StartsWith("sftp:", StringComparison.OrdinalIgnoreCase))
+            {
+                Uri destination = new Uri(_destination);
+                string[] user = destination.UserInfo.Split(new char[] { ':' }, 2);
+                using (SftpClient client = new SftpClient(destination.Host, destination.Port > 0 ? destination.Port : 22,
+                    Uri.UnescapeDataString(user[0]), Uri.UnescapeDataString(user[1])))
+                {
+                    client.Connect();
+                    string remotePath = Uri.UnescapeDataString(destination.AbsolutePath).TrimEnd('/') + "/" + transmissionID;
+                    _customProcessing.SFTPPreProcessing(client, remotePath);
+                    using (FileStream stream = File.OpenRead(document))
+                        client.UploadFile(stream, remotePath);
+                    _customProcessing.SFTPPostProcessing(client, remotePath);
+                }
+            }
+            else
+            {
+                using (WebClient client = new WebClient())
+                {
+                    byte[] response = client.UploadFile(_destination, document);
+                    _customProcessing.HTTPSPreProcessing(response, transmissionID);
+                    _customProcessing.HTTPSPostProcessing(response, transmissionID);
+                }
             }
         }
     }
