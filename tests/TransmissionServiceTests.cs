@@ -34,8 +34,8 @@ public class TransmissionServiceTests : IDisposable
 {
     class Service : ServiceMain
     {
-        public void Start() { OnStart(new string[0]); }
-        public void Stop() { OnStop(); }
+        public void Begin() { OnStart(new string[0]); }
+        public void End() { OnStop(); }
     }
 
     readonly string outbox = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
@@ -187,10 +187,10 @@ public class TransmissionServiceTests : IDisposable
         Process locked = LockedService();
         Service service = new Service();
 
-        service.Start();
+        service.Begin();
         WaitFor(() => received.Count == 1 && !File.Exists(Path.Combine(outbox, "a.txt")));
         Assert.False(locked.HasExited);
-        service.Stop();
+        service.End();
         WaitFor(() => locked.HasExited);
     }
 
@@ -200,7 +200,7 @@ public class TransmissionServiceTests : IDisposable
         Configure(Path.Combine(outbox, "missing"), "http://127.0.0.1:1/");
         Process locked = LockedService();
 
-        new Service().Start();
+        new Service().Begin();
         WaitFor(() => locked.HasExited);
     }
 
@@ -209,7 +209,7 @@ public class TransmissionServiceTests : IDisposable
     {
         Configure(outbox, "http://127.0.0.1:1/", "soon");
 
-        new Service().Start();
+        new Service().Begin();
         Assert.Contains(log, line => line.StartsWith("Error") && line.Contains("Unable to start the service") && line.Contains("FormatException"));
     }
 

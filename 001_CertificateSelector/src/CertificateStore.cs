@@ -1,0 +1,67 @@
+using System.Security.Cryptography.X509Certificates;
+
+namespace CertificateSelector {
+  /// <summary>
+  /// The store the form browses: N() sets its type (0 the current user's X509 stores, 1 the
+  /// machine's, 2 a PFX file), f() its name or path, y() its password. What it finds is reported to
+  /// the sink.
+  /// </summary>
+  internal class CertificateStore {
+    private ICertificateSink sink;
+    private int storeType = 0;
+    private byte[] store = new byte[0];
+    private string password = "";
+    private CertificateItem selected = null;
+
+    public CertificateStore(ICertificateSink sink, object owner) {
+      this.sink = sink;
+    }
+
+    public void N(int a) { storeType = a; }
+    public void y(string a) { password = a; }
+    public void f(byte[] a) { store = a; }
+    public int W() { return storeType; }
+    public byte[] E() { return store; }
+    public string S() { return password; }
+    public void H(CertificateItem a) { selected = a; }
+
+    /// <summary>Reports the names of the current user's stores.</summary>
+    public void Px() { ListStores(StoreLocation.CurrentUser); }
+
+    /// <summary>Reports the names of the machine's stores.</summary>
+    public void Pt() { ListStores(StoreLocation.LocalMachine); }
+
+    private void ListStores(StoreLocation location) {
+      foreach (StoreName name in System.Enum.GetValues(typeof(StoreName))) {
+        sink.FireStoreList(new X509Store(name, location).Name);
+      }
+    }
+
+    /// <summary>Reports every certificate of the set store.</summary>
+    public void Pb() {
+      foreach (X509Certificate2 certificate in Certificates(storeType, store, password)) {
+        sink.FireCertList(certificate.RawData, certificate.Subject, certificate.Issuer, certificate.SerialNumber, certificate.HasPrivateKey);
+      }
+    }
+
+    /// <summary>
+    /// The certificates of an X509 store (type 0 or 1) or of a PFX file (type 2), which a wrong or
+    /// missing password fails to open.
+    /// </summary>
+    internal static X509Certificate2Collection Certificates(int storeType, byte[] store, string password) {
+      if (storeType == 2) {
+        X509Certificate2Collection certificates = new X509Certificate2Collection();
+        certificates.Import(CertificateEncoding.wc(store), password, X509KeyStorageFlags.DefaultKeySet);
+        return certificates;
+      }
+      X509Store x509Store = new X509Store(CertificateEncoding.wc(store), storeType == 0 ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
+      x509Store.Open(OpenFlags.ReadOnly);
+      try {
+        return new X509Certificate2Collection(x509Store.Certificates);
+      }
+      finally {
+        x509Store.Close();
+      }
+    }
+  }
+}
