@@ -3,7 +3,7 @@
 set -e
 cd "$(dirname "$0")"
 missing=""
-for package in mono-devel mono-4.0-service xvfb xauth openssh-server; do
+for package in mono-devel mono-4.0-service xvfb xauth openssh-server putty-tools; do
   dpkg -s $package >/dev/null 2>&1 || missing="$missing $package"
 done
 if [ -n "$missing" ]; then

@@ -17,9 +17,13 @@ public class CertificateSelectorTests
         public CertificateItem Choice { get { return GetSelectedCertificate(); } set { SetSelectedCertificate(value); } }
         public T Get<T>(string field) { return (T)typeof(CertificateSelectorForm).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this); }
         public string[] Rows(string list) { return Get<ListView>(list).Items.Cast<ListViewItem>().Select(row => row.Text).ToArray(); }
+        public void Click(string tab, string button) { Get<TabControl>("mainTabControl").SelectedTab = Get<TabPage>(tab); Get<Button>(button).PerformClick(); }
+        public string Shown(string box) { return Get<TextBox>(box).Text.Replace("\r", ""); }
+        /// <summary>Types or pastes into a box as a user does, which marks it modified.</summary>
+        public void Paste(string box, string text) { Get<TextBox>(box).Text = text; Get<TextBox>(box).Modified = true; }
     }
 
-    /// <summary>Made once with openssl: a certificate, its key and a PFX holding both.</summary>
+    /// <summary>Made once with openssl, puttygen and ssh-keygen: a certificate, its key in several forms and a PFX.</summary>
     internal static readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
     const string Subject = "CN=Selector Test";
     static readonly string Pfx = Path.Combine(Folder, "test.pfx");
@@ -28,13 +32,30 @@ public class CertificateSelectorTests
     {
         Run("openssl", "req -x509 -newkey rsa:2048 -nodes -keyout key.pem -out cert.pem -days 30 -subj \"/CN=Selector Test\"");
         Run("openssl", "pkcs12 -export -legacy -in cert.pem -inkey key.pem -out test.pfx -passout pass:secret");
+        Run("openssl", "pkey -in key.pem -pubout -out public.pem");
+        Run("openssl", "pkcs8 -topk8 -in key.pem -out encrypted.pem -passout pass:pempass");
+        Run("openssl", "rsa -in key.pem -traditional -out traditional.pem");
+        Run("openssl", "x509 -in cert.pem -outform DER -out cert.cer");
+        Run("puttygen", "traditional.pem -o key.ppk");
+        Run("ssh-keygen", "-q -t ed25519 -N \"\" -f ssh_key");
     }
+
+    static string Read(string name) { return File.ReadAllText(Path.Combine(Folder, name)); }
 
     internal static void Run(string program, string arguments)
     {
         Process process = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false, WorkingDirectory = Folder });
         process.WaitForExit();
         Assert.Equal(0, process.ExitCode);
+    }
+
+    /// <summary>The title of the message box that the action brings up, which is then closed.</summary>
+    static string MessageOf(Action action)
+    {
+        string title = null;
+        OnModal(message => { title = message.Text; message.Close(); });
+        action();
+        return title;
     }
 
     /// <summary>Handles the next modal window (a dialog or a message box) once it is shown.</summary>
@@ -109,8 +130,7 @@ public class CertificateSelectorTests
                 OnModal(answer);
                 dialog.Controls.OfType<Button>().First(button => button.Text == "Open").PerformClick();
             });
-            selector.Get<TabControl>("mainTabControl").SelectedTab = selector.Get<TabPage>("pfxTab");
-            selector.Get<Button>("pfxOpenButton").PerformClick();
+            selector.Click("pfxTab", "pfxOpenButton");
             Assert.Equal(2, asked);
             Assert.Equal(new[] { Subject }, selector.Rows("pfxCertificatesList"));
             Assert.Equal("secret", selector.Get<TextBox>("pfxPasswordTextBox").Text);
@@ -210,5 +230,91 @@ public class CertificateSelectorTests
         using (new SafeFileWriter(path, true, FileShare.ReadWrite)) using (new SafeFileWriter(path, true, FileShare.ReadWrite)) { }
         Exception error = Assert.Throws<IOException>(() => new SafeFileWriter(Path.Combine(Folder, "missing", "x.txt")));
         Assert.IsType<DirectoryNotFoundException>(error.InnerException);
+    }
+
+    [Fact]
+    public void PemTabShowsThePublicKeyOfAnEncryptedKeyAndRefusesAWrongPassword()
+    {
+        using (Selector selector = new Selector())
+        {
+            selector.Get<TextBox>("pemPathTextBox").Text = Path.Combine(Folder, "encrypted.pem");
+            selector.Get<TextBox>("pemPasswordTextBox").Text = "pempass";
+            selector.Click("pemTab", "pemOpenButton");
+            Assert.Equal(Read("public.pem"), selector.Shown("pemKeyTextBox"));
+            Assert.Equal(6, selector.Choice.W());
+
+            selector.Get<TextBox>("pemPasswordTextBox").Text = "wrong";
+            Assert.Equal("Error Opening File", MessageOf(() => selector.Click("pemTab", "pemOpenButton")));
+        }
+    }
+
+    [Fact]
+    public void PemFileWithACertificateShowsItBelowTheKey()
+    {
+        string path = Path.Combine(Folder, "key-and-cert.pem");
+        File.WriteAllText(path, Read("traditional.pem") + Read("cert.pem"));
+        using (Selector selector = new Selector())
+        {
+            selector.Get<TextBox>("pemPathTextBox").Text = path;
+            selector.Click("pemTab", "pemOpenButton");
+            Assert.Equal(Read("public.pem") + "\n" + Read("cert.pem"), selector.Shown("pemKeyTextBox"));
+            Assert.Equal(Subject, selector.Choice.cj());
+        }
+    }
+
+    [Fact]
+    public void PpkTabShowsThePublicKeyAndRefusesOtherFiles()
+    {
+        using (Selector selector = new Selector())
+        {
+            selector.Get<TextBox>("ppkPathTextBox").Text = Path.Combine(Folder, "key.ppk");
+            selector.Click("ppkTab", "ppkOpenButton");
+            Assert.Equal(Read("public.pem"), selector.Shown("ppkKeyTextBox"));
+
+            selector.Get<TextBox>("ppkPathTextBox").Text = Path.Combine(Folder, "public.pem");
+            Assert.Equal("Error Opening File", MessageOf(() => selector.Click("ppkTab", "ppkOpenButton")));
+        }
+    }
+
+    [Fact]
+    public void PublicKeyTabOpensACertificateAndParsesPastedData()
+    {
+        using (Selector selector = new Selector())
+        {
+            string path = Path.Combine(Folder, "cert.cer");
+            selector.Get<TextBox>("publicKeyPathTextBox").Text = path;
+            selector.Click("publicKeyTab", "publicKeyOpenButton");
+            Assert.Equal(path, selector.Shown("publicKeyPathTextBox"));
+            Assert.Equal(Read("cert.pem"), selector.Shown("publicKeyDataTextBox"));
+            Assert.Equal(Subject, selector.Choice.cj());
+
+            selector.Paste("publicKeyDataTextBox", Read("public.pem"));
+            Assert.Equal(9, selector.Choice.W());
+            Assert.True(selector.Get<Button>("okButton").Enabled);
+            selector.Paste("publicKeyDataTextBox", "");
+            Assert.Null(selector.Choice);
+            Assert.Equal("Error Parsing Public Key Data", MessageOf(() => selector.Paste("publicKeyDataTextBox", "no key here")));
+            Assert.False(selector.Get<Button>("okButton").Enabled);
+        }
+    }
+
+    [Fact]
+    public void SshTabOpensAKeyFileAndParsesPastedKeys()
+    {
+        using (Selector selector = new Selector())
+        {
+            string line = Read("ssh_key.pub").Trim();
+            selector.Get<TextBox>("sshPathTextBox").Text = Path.Combine(Folder, "ssh_key.pub");
+            selector.Click("sshPublicKeyTab", "sshOpenButton");
+            Assert.Equal(line, selector.Shown("sshKeyDataTextBox"));
+
+            selector.Paste("sshKeyDataTextBox", line);
+            Assert.Equal(10, selector.Choice.W());
+            Assert.True(selector.Get<Button>("okButton").Enabled);
+            selector.Paste("sshKeyDataTextBox", "");
+            Assert.Null(selector.Choice);
+            Assert.Equal("Error Parsing SSH Public Key Data", MessageOf(() => selector.Paste("sshKeyDataTextBox", "ssh-rsa AAAAAAAA")));
+            Assert.False(selector.Get<Button>("okButton").Enabled);
+        }
     }
 }
