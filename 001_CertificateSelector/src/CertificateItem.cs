@@ -47,7 +47,6 @@ namespace CertificateSelector {
         if (subject == "*" || CertificateEncoding.K(subject, certificate.Subject)) {
           Take(certificate);
           encoded = certificate.RawData;
-          publicKey = CertificateParser.ReadCertificate(certificate.RawData).GetPublicKey();
           return;
         }
       }
@@ -79,7 +78,14 @@ namespace CertificateSelector {
     public string ch() { return issuer; }
     public string cy() { return expiration; }
     public byte[] K() { return encoded; }
-    public string cB() { return publicKey == null ? "" : Pem(publicKey); }
+
+    /// <summary>A store entry's key is read from its certificate only when asked for, as that is slow.</summary>
+    public string cB() {
+      if (publicKey == null && type <= 2) {
+        publicKey = CertificateParser.ReadCertificate(encoded).GetPublicKey();
+      }
+      return publicKey == null ? "" : Pem(publicKey);
+    }
 
     private static readonly Org.BouncyCastle.X509.X509CertificateParser CertificateParser = new Org.BouncyCastle.X509.X509CertificateParser();
 

@@ -37,18 +37,32 @@ namespace CertificateSelector {
       }
     }
 
-    /// <summary>Reports every certificate of the set store.</summary>
+    /// <summary>Reports every certificate of the set store, read afresh.</summary>
     public void Pb() {
+      loadedKey = null;
       foreach (X509Certificate2 certificate in Certificates(storeType, store, password)) {
         sink.FireCertList(certificate.RawData, certificate.Subject, certificate.Issuer, certificate.SerialNumber, certificate.HasPrivateKey);
       }
     }
+
+    // The store read last: each entry that Pb() reports looks its certificate up in it again.
+    private static string loadedKey = null;
+    private static X509Certificate2Collection loaded = null;
 
     /// <summary>
     /// The certificates of an X509 store (type 0 or 1) or of a PFX file (type 2), which a wrong or
     /// missing password fails to open.
     /// </summary>
     internal static X509Certificate2Collection Certificates(int storeType, byte[] store, string password) {
+      string key = storeType + "\n" + CertificateEncoding.wc(store) + "\n" + password;
+      if (key != loadedKey) {
+        loaded = Load(storeType, store, password);
+        loadedKey = key;
+      }
+      return loaded;
+    }
+
+    private static X509Certificate2Collection Load(int storeType, byte[] store, string password) {
       if (storeType == 2) {
         X509Certificate2Collection certificates = new X509Certificate2Collection();
         certificates.Import(CertificateEncoding.wc(store), password, X509KeyStorageFlags.DefaultKeySet);
