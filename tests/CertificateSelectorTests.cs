@@ -111,7 +111,7 @@ public class CertificateSelectorTests
     }
 
     [Fact]
-    public void PfxOpenAsksForThePasswordUntilTheFileOpens()
+    public void PfxOpenAsksForThePasswordUntilTheFileOpensAndShowPasswordUnmasksIt()
     {
         using (Selector selector = new Selector())
         {
@@ -134,6 +134,8 @@ public class CertificateSelectorTests
             Assert.Equal(2, asked);
             Assert.Equal(new[] { Subject }, selector.Rows("pfxCertificatesList"));
             Assert.Equal("secret", selector.Get<TextBox>("pfxPasswordTextBox").Text);
+            selector.Get<CheckBox>("showPasswordCheckBox").Checked = true;
+            Assert.False(selector.Get<TextBox>("pfxPasswordTextBox").UseSystemPasswordChar);
         }
     }
 
