@@ -72,14 +72,28 @@ public class CertificateSelectorTests
         timer.Start();
     }
 
-    [Fact]
-    public void UserStoreListsTheCertificatesOfTheChosenStore()
+    /// <summary>Runs the action with the test certificate in the current user's "My" store.</summary>
+    static void InMyStore(Action<X509Certificate2> action)
     {
         X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
         store.Open(OpenFlags.ReadWrite);
         X509Certificate2 certificate = new X509Certificate2(Path.Combine(Folder, "cert.pem"));
         store.Add(certificate);
         try
+        {
+            action(certificate);
+        }
+        finally
+        {
+            store.Remove(certificate);
+            store.Close();
+        }
+    }
+
+    [Fact]
+    public void UserStoreListsTheCertificatesOfTheChosenStore()
+    {
+        InMyStore(certificate =>
         {
             using (Selector selector = new Selector())
             {
@@ -90,12 +104,7 @@ public class CertificateSelectorTests
                 Assert.True(selector.Get<Button>("okButton").Enabled);
                 Assert.Equal(certificate.Thumbprint, new X509Certificate2(selector.Choice.K()).Thumbprint);
             }
-        }
-        finally
-        {
-            store.Remove(certificate);
-            store.Close();
-        }
+        });
     }
 
     [Fact]
@@ -168,23 +177,14 @@ public class CertificateSelectorTests
             selector.Choice = new CertificateItem(2, CertificateEncoding.wp(Pfx), "secret", Subject);
             Assert.Equal(new[] { Subject }, selector.Rows("pfxCertificatesList"));
         }
-        X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-        store.Open(OpenFlags.ReadWrite);
-        X509Certificate2 certificate = new X509Certificate2(Path.Combine(Folder, "cert.pem"));
-        store.Add(certificate);
-        try
+        InMyStore(certificate =>
         {
             using (Selector selector = new Selector(true))
             {
                 selector.Get<ComboBox>("userStoreComboBox").SelectedItem = "My";
                 Assert.Empty(selector.Rows("userCertificatesList"));
             }
-        }
-        finally
-        {
-            store.Remove(certificate);
-            store.Close();
-        }
+        });
     }
 
     [Fact]

@@ -93,6 +93,11 @@ public class TransmissionServiceTests : IDisposable
         Assert.True(condition());
     }
 
+    void WaitForError(string document)
+    {
+        WaitFor(() => { lock (log) return log.Exists(line => line.StartsWith("Error") && line.Contains(document)); });
+    }
+
     internal static int FreePort()
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -160,7 +165,7 @@ public class TransmissionServiceTests : IDisposable
         BackgroundWorker worker;
         RunWorkerCompletedEventArgs[] done = RunJob(out worker);
 
-        WaitFor(() => { lock (log) return log.Exists(line => line.StartsWith("Error") && line.Contains("a.txt")); });
+        WaitForError("a.txt");
         Assert.True(File.Exists(Path.Combine(outbox, "a.txt")));
         Assert.Empty(RecordingModule.Calls);
         worker.CancelAsync();
@@ -277,7 +282,7 @@ public class TransmissionServiceTests : IDisposable
         BackgroundWorker worker;
         RunWorkerCompletedEventArgs[] done = RunJob(out worker);
 
-        WaitFor(() => { lock (log) return log.Exists(line => line.StartsWith("Error") && line.Contains("a.txt")); });
+        WaitForError("a.txt");
         worker.CancelAsync();
         Assert.True(File.Exists(Path.Combine(outbox, "a.txt")));
         Assert.Empty(received);
