@@ -91,16 +91,16 @@ public class CertificateSelectorTests
     }
 
     [Fact]
-    public void UserStoreListsTheCertificatesOfTheChosenStore()
+    public void UserStoreOpensOnMyAndRestoresTheChosenCertificate()
     {
         InMyStore(certificate =>
         {
             using (Selector selector = new Selector())
             {
                 Assert.Contains(Environment.UserName, selector.Get<Label>("currentUserLabel").Text);
-                selector.Get<ComboBox>("userStoreComboBox").SelectedItem = "My";
                 Assert.Contains(Subject, selector.Rows("userCertificatesList"));
-                Assert.True(selector.Get<ListView>("userCertificatesList").Items[0].Selected);
+                selector.Choice = new CertificateItem(0, CertificateEncoding.wp("My"), "", Subject);
+                Assert.True(selector.Get<ListView>("userCertificatesList").Items.Cast<ListViewItem>().Single(row => row.Text == Subject).Selected);
                 Assert.True(selector.Get<Button>("okButton").Enabled);
                 Assert.Equal(certificate.Thumbprint, new X509Certificate2(selector.Choice.K()).Thumbprint);
             }

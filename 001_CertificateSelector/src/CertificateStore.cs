@@ -31,9 +31,11 @@ namespace CertificateSelector {
     /// <summary>Reports the names of the machine's stores.</summary>
     public void Pt() { ListStores(StoreLocation.LocalMachine); }
 
+    /// <summary>The personal store "My" comes first, as the form opens the first store reported.</summary>
     private void ListStores(StoreLocation location) {
+      sink.FireStoreList(new X509Store(StoreName.My, location).Name);
       foreach (StoreName name in System.Enum.GetValues(typeof(StoreName))) {
-        sink.FireStoreList(new X509Store(name, location).Name);
+        if (name != StoreName.My) sink.FireStoreList(new X509Store(name, location).Name);
       }
     }
 
