@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration;
@@ -66,10 +67,10 @@ public class TransmissionServiceTests : IDisposable
     }
 
     /// <summary>Rewrites the test host's config file, as a service's App.config would hold it.</summary>
-    internal static void Configure(string outbox, string destination, string interval = "1", int smtpPort = 25, bool ssl = false)
+    internal static void Configure(string outbox, string destination, string interval = "1", int smtpPort = 25, bool ssl = false, string file = null)
     {
         Configuration config = ConfigurationManager.OpenMappedExeConfiguration(
-            new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile }, ConfigurationUserLevel.None);
+            new ExeConfigurationFileMap { ExeConfigFilename = file ?? AppDomain.CurrentDomain.SetupInformation.ConfigurationFile }, ConfigurationUserLevel.None);
         string[] settings = { "OutboxFolder", outbox, "Destination", destination, "CustomProcessing", typeof(RecordingModule).AssemblyQualifiedName, "PollingInterval", interval };
         for (int i = 0; i < settings.Length; i += 2)
         {
@@ -207,6 +208,42 @@ public class TransmissionServiceTests : IDisposable
 
         new Service().Begin();
         WaitFor(() => locked.HasExited);
+    }
+
+    static bool MonoServiceRuns(string pid)
+    {
+        string commandLine = "/proc/" + pid + "/cmdline";
+        return pid.Length > 0 && File.Exists(commandLine) && File.ReadAllText(commandLine).Contains("mono-service");
+    }
+
+    /// <summary>Mono's Install and Uninstall do nothing: its installutil raises the events around them itself.</summary>
+    class Installing : ProjectInstaller
+    {
+        public void Run(bool install)
+        {
+            Hashtable state = new Hashtable();
+            if (install) { OnBeforeInstall(state); Install(state); OnAfterInstall(state); }
+            else { OnBeforeUninstall(state); Uninstall(state); OnAfterUninstall(state); }
+        }
+    }
+
+    /// <summary>The service exe's ServiceController starts mono-service on install and stops it on uninstall.</summary>
+    [Fact]
+    public void InstallStartsTheServiceAndUninstallStopsIt()
+    {
+        Configure(outbox, "http://127.0.0.1:1/", "60", file: typeof(ServiceMain).Assembly.Location + ".config");
+        string lockFile = Path.Combine(Path.GetTempPath(), "TransmissionService.lock"), pid = "";
+        try
+        {
+            new Installing().Run(true);
+            WaitFor(() => MonoServiceRuns(pid = File.Exists(lockFile) ? File.ReadAllText(lockFile).Trim() : ""));
+            new Installing().Run(false);
+            WaitFor(() => !MonoServiceRuns(pid));
+        }
+        finally
+        {
+            if (MonoServiceRuns(pid)) Process.Start("kill", "-KILL " + pid).WaitForExit();
+        }
     }
 
     [Fact]
