@@ -39,6 +39,8 @@ public class TransmissionServiceTests : IDisposable
         public void End() { OnStop(); }
     }
 
+    /// <summary>Where the ServiceController stand-in finds the service's process id.</summary>
+    static readonly string LockFile = Path.Combine(Path.GetTempPath(), "TransmissionService.lock");
     readonly string outbox = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
     readonly List<string> log = new List<string>();
     readonly TraceListener listener;
@@ -55,7 +57,7 @@ public class TransmissionServiceTests : IDisposable
     {
         Trace.Listeners.Remove(listener);
         if (Directory.Exists(outbox)) Directory.Delete(outbox, true);
-        File.Delete(Path.Combine(Path.GetTempPath(), "TransmissionService.lock"));
+        File.Delete(LockFile);
     }
 
     class LogListener : TraceListener
@@ -180,7 +182,7 @@ public class TransmissionServiceTests : IDisposable
     static Process LockedService()
     {
         Process process = Process.Start("sleep", "60");
-        File.WriteAllText(Path.Combine(Path.GetTempPath(), "TransmissionService.lock"), process.Id.ToString());
+        File.WriteAllText(LockFile, process.Id.ToString());
         return process;
     }
 
@@ -232,11 +234,11 @@ public class TransmissionServiceTests : IDisposable
     public void InstallStartsTheServiceAndUninstallStopsIt()
     {
         Configure(outbox, "http://127.0.0.1:1/", "60", file: typeof(ServiceMain).Assembly.Location + ".config");
-        string lockFile = Path.Combine(Path.GetTempPath(), "TransmissionService.lock"), pid = "";
+        string pid = "";
         try
         {
             new Installing().Run(true);
-            WaitFor(() => MonoServiceRuns(pid = File.Exists(lockFile) ? File.ReadAllText(lockFile).Trim() : ""));
+            WaitFor(() => MonoServiceRuns(pid = File.Exists(LockFile) ? File.ReadAllText(LockFile).Trim() : ""));
             new Installing().Run(false);
             WaitFor(() => !MonoServiceRuns(pid));
         }
