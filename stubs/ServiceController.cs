@@ -9,7 +9,7 @@ using System.Reflection;
 
 namespace System.ServiceProcess
 {
-    public class ServiceController
+    public class ServiceController : System.ComponentModel.Component
     {
         public ServiceController()
         {

@@ -203,13 +203,14 @@ public class TransmissionServiceTests : IDisposable
     }
 
     [Fact]
-    public void MissingOutboxEndsTheJobAndStopsTheService()
+    public void MissingOutboxEndsTheJobAndStopsTheServiceWithTheReasonLogged()
     {
         Configure(Path.Combine(outbox, "missing"), "http://127.0.0.1:1/");
         Process locked = LockedService();
 
         new Service().Begin();
         WaitFor(() => locked.HasExited);
+        WaitForError("DirectoryNotFoundException");
     }
 
     static bool MonoServiceRuns(string pid)
@@ -249,11 +250,11 @@ public class TransmissionServiceTests : IDisposable
     }
 
     [Fact]
-    public void StartFailureIsLogged()
+    public void StartFailureIsLoggedAndFailsTheStart()
     {
         Configure(outbox, "http://127.0.0.1:1/", "soon");
 
-        new Service().Begin();
+        Assert.Throws<FormatException>(() => new Service().Begin());
         Assert.Contains(log, line => line.StartsWith("Error") && line.Contains("Unable to start the service") && line.Contains("FormatException"));
     }
 

@@ -22,7 +22,7 @@ namespace PELLERIA.TransmissionService.Windows.Service
         {
             // Starts the service as soon as it is installed; a failed start is swallowed so the
             // install still completes.
-            ServiceController controller = new ServiceController(serviceInstaller1.ServiceName);
+            using (ServiceController controller = new ServiceController(serviceInstaller1.ServiceName))
             try
             {
                 controller.Start();
@@ -33,7 +33,7 @@ namespace PELLERIA.TransmissionService.Windows.Service
         {
            // Stops the service before removal; errors such as it already being stopped are ignored
            // so uninstall proceeds.
-           ServiceController controller = new ServiceController(serviceInstaller1.ServiceName);
+           using (ServiceController controller = new ServiceController(serviceInstaller1.ServiceName))
            try
            {
                controller.Stop();

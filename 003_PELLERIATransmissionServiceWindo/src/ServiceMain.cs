@@ -52,6 +52,7 @@ namespace PELLERIA.TransmissionService.Windows.Service
 
                 _serviceClass = null;
                 _backgroundWorker = null;
+                throw;
             }
         }
 
@@ -73,10 +74,12 @@ namespace PELLERIA.TransmissionService.Windows.Service
         }
         /// <summary>
         /// Runs when the job ends for any reason, including cancellation or an exception, and stops
-        /// the service.
+        /// the service; an exception that ended it is logged first.
         /// </summary>
         private void WorkerCompleted(object obj, RunWorkerCompletedEventArgs eventArgs)
         {
+        if (eventArgs.Error != null)
+            Logger.Write("The service stopped for the following reason:\n\n" + eventArgs.Error.ToString(), "Error");
         _serviceController.ServiceName = ServiceName;
         _serviceController.Stop();
         }
