@@ -977,8 +977,8 @@ namespace CertificateSelector {
     }
 
     /// <summary>
-    /// The list selections and selectedCertificate are cleared, but the PEM, PPK and key text boxes
-    /// keep their contents.
+    /// The list selections and selectedCertificate are cleared and OK is disabled, but the PEM, PPK
+    /// and key text boxes keep their contents.
     /// </summary>
     private void OnClearClick(object sender, System.EventArgs e) {
       // clearing the selections of the listviews
@@ -986,7 +986,7 @@ namespace CertificateSelector {
       userCertificatesList.SelectedItems.Clear();
       pfxCertificatesList.SelectedItems.Clear();
       selectedCertificate = null;
-      clearButton.Enabled = false;
+      clearButton.Enabled = okButton.Enabled = false;
     }
 
     /// <summary>
@@ -1478,11 +1478,12 @@ namespace CertificateSelector {
     /// </summary>
     private void OnChangeUserClick(object sender, System.EventArgs e) {
       try {
-        UserChangeDialog o = new UserChangeDialog();
-        o.K(this.GetResourceManager());
-        if (o.ShowDialog(this) == System.Windows.Forms.DialogResult.OK) {
-          userIdentity.H(o.S(), o.b());
-          LoadUserStores();
+        using (UserChangeDialog o = new UserChangeDialog()) {
+          o.K(this.GetResourceManager());
+          if (o.ShowDialog(this) == System.Windows.Forms.DialogResult.OK) {
+            userIdentity.H(o.S(), o.b());
+            LoadUserStores();
+          }
         }
       } catch (System.Exception t) {
         userIdentity.H();
