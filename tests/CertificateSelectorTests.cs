@@ -99,10 +99,10 @@ public class CertificateSelectorTests
             {
                 Assert.Contains(Environment.UserName, selector.Get<Label>("currentUserLabel").Text);
                 Assert.Contains(Subject, selector.Rows("userCertificatesList"));
-                selector.Choice = new CertificateItem(0, CertificateEncoding.wp("My"), "", Subject);
+                selector.Choice = new CertificateItem(0, CertificateEncoding.ToBytes("My"), "", Subject);
                 Assert.True(selector.Get<ListView>("userCertificatesList").Items.Cast<ListViewItem>().Single(row => row.Text == Subject).Selected);
                 Assert.True(selector.Get<Button>("okButton").Enabled);
-                Assert.Equal(certificate.Thumbprint, new X509Certificate2(selector.Choice.K()).Thumbprint);
+                Assert.Equal(certificate.Thumbprint, new X509Certificate2(selector.Choice.GetEncoded()).Thumbprint);
             }
         });
     }
@@ -153,11 +153,11 @@ public class CertificateSelectorTests
     {
         using (Selector selector = new Selector())
         {
-            selector.Choice = new CertificateItem(2, CertificateEncoding.wp(Pfx), "secret", Subject);
+            selector.Choice = new CertificateItem(2, CertificateEncoding.ToBytes(Pfx), "secret", Subject);
             Assert.Same(selector.Get<TabPage>("pfxTab"), selector.Get<TabControl>("mainTabControl").SelectedTab);
             Assert.Equal(Pfx, selector.Get<TextBox>("pfxPathTextBox").Text);
             Assert.Equal(new[] { Subject }, selector.Rows("pfxCertificatesList"));
-            Assert.Equal(Subject, selector.Choice.cj());
+            Assert.Equal(Subject, selector.Choice.GetSubject());
             Assert.True(selector.Get<Button>("okButton").Enabled);
 
             selector.Get<Button>("clearButton").PerformClick();
@@ -174,7 +174,7 @@ public class CertificateSelectorTests
         {
             Assert.Equal("Select a Private Key", selector.Text);
             Assert.DoesNotContain(selector.Get<TabPage>("publicKeyTab"), selector.Get<TabControl>("mainTabControl").TabPages.Cast<TabPage>());
-            selector.Choice = new CertificateItem(2, CertificateEncoding.wp(Pfx), "secret", Subject);
+            selector.Choice = new CertificateItem(2, CertificateEncoding.ToBytes(Pfx), "secret", Subject);
             Assert.Equal(new[] { Subject }, selector.Rows("pfxCertificatesList"));
         }
         InMyStore(certificate =>
@@ -212,7 +212,7 @@ public class CertificateSelectorTests
         Assert.True(new RegexPattern("^b$", 2).IsMatch("a\nb"));
         Assert.False(new RegexPattern("^b$", 3).IsMatch("a\nb"));
         Assert.True(new RegexPattern("a.B", 5).IsMatch("a\nb"));
-        Assert.False(new RegexPattern("B").Matches("abc").u());
+        Assert.False(new RegexPattern("B").Matches("abc").HasMatches());
         Assert.Equal("x<1>y<22>", RegexPattern.Replace("x1y22", "(\\d+)", "<$1>"));
         Assert.Equal("xyz", RegexPattern.Replace("xyz", "\\d", "-"));
     }
@@ -243,7 +243,7 @@ public class CertificateSelectorTests
             selector.Get<TextBox>("pemPasswordTextBox").Text = "pempass";
             selector.Click("pemTab", "pemOpenButton");
             Assert.Equal(Read("public.pem"), selector.Shown("pemKeyTextBox"));
-            Assert.Equal(6, selector.Choice.W());
+            Assert.Equal(6, selector.Choice.GetStoreType());
 
             selector.Get<TextBox>("pemPasswordTextBox").Text = "wrong";
             Assert.Equal("Error Opening File", MessageOf(() => selector.Click("pemTab", "pemOpenButton")));
@@ -260,7 +260,7 @@ public class CertificateSelectorTests
             selector.Get<TextBox>("pemPathTextBox").Text = path;
             selector.Click("pemTab", "pemOpenButton");
             Assert.Equal(Read("public.pem") + "\n" + Read("cert.pem"), selector.Shown("pemKeyTextBox"));
-            Assert.Equal(Subject, selector.Choice.cj());
+            Assert.Equal(Subject, selector.Choice.GetSubject());
         }
     }
 
@@ -288,10 +288,10 @@ public class CertificateSelectorTests
             selector.Click("publicKeyTab", "publicKeyOpenButton");
             Assert.Equal(path, selector.Shown("publicKeyPathTextBox"));
             Assert.Equal(Read("cert.pem"), selector.Shown("publicKeyDataTextBox"));
-            Assert.Equal(Subject, selector.Choice.cj());
+            Assert.Equal(Subject, selector.Choice.GetSubject());
 
             selector.Paste("publicKeyDataTextBox", Read("public.pem"));
-            Assert.Equal(9, selector.Choice.W());
+            Assert.Equal(9, selector.Choice.GetStoreType());
             Assert.True(selector.Get<Button>("okButton").Enabled);
             selector.Paste("publicKeyDataTextBox", "");
             Assert.Null(selector.Choice);
@@ -311,7 +311,7 @@ public class CertificateSelectorTests
             Assert.Equal(line, selector.Shown("sshKeyDataTextBox"));
 
             selector.Paste("sshKeyDataTextBox", line);
-            Assert.Equal(10, selector.Choice.W());
+            Assert.Equal(10, selector.Choice.GetStoreType());
             Assert.True(selector.Get<Button>("okButton").Enabled);
             selector.Paste("sshKeyDataTextBox", "");
             Assert.Null(selector.Choice);

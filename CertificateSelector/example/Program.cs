@@ -32,7 +32,7 @@ namespace CertificateSelector.Example {
             return;
           }
           choice = form.Choice;
-          Console.WriteLine("Type {0}, store {1}, subject {2}", choice.W(), CertificateEncoding.wc(choice.Q()), choice.cj());
+          Console.WriteLine("Type {0}, store {1}, subject {2}", choice.GetStoreType(), CertificateEncoding.ToText(choice.GetStore()), choice.GetSubject());
         }
       }
     }

@@ -11,9 +11,10 @@ using BcCertificate = Org.BouncyCastle.X509.X509Certificate;
 namespace CertificateSelector {
   /// <summary>
   /// One selectable entry: a certificate of a store or PFX file, or a key read from a PEM, PPK,
-  /// public key or SSH public key source. W() is its type code, Q() its store, path or data, t() its
-  /// password, cj(), ch() and cy() the subject, issuer and expiration of its certificate, K() the
-  /// encoded certificate or key, cB() its public key in PEM.
+  /// public key or SSH public key source. GetStoreType() is its type code, GetStore() its store,
+  /// path or data, GetPassword() its password, GetSubject(), GetIssuer() and GetExpirationDate() the
+  /// subject, issuer and expiration of its certificate, GetEncoded() the encoded certificate or key,
+  /// GetPublicKey() its public key in PEM.
   /// </summary>
   internal class CertificateItem {
     private int type;
@@ -26,7 +27,7 @@ namespace CertificateSelector {
     private AsymmetricKeyParameter publicKey = null;
 
     /// <summary>The path is kept as the store.</summary>
-    public CertificateItem(int type, string path, string password, string subject) : this(type, CertificateEncoding.wp(path), password, subject) {}
+    public CertificateItem(int type, string path, string password, string subject) : this(type, CertificateEncoding.ToBytes(path), password, subject) {}
 
     /// <summary>
     /// Stores (0, 1) and PFX files (2) are searched for the subject ("*": the first certificate);
@@ -38,13 +39,13 @@ namespace CertificateSelector {
       this.password = password;
       this.subject = subject;
       switch (type) {
-        case 6: ReadPemKey(File.ReadAllText(CertificateEncoding.wc(store))); return;
-        case 14: ReadPpkKey(File.ReadAllLines(CertificateEncoding.wc(store))); return;
-        case 13: ReadSshKey(File.ReadAllText(CertificateEncoding.wc(store))); return;
-        case 10: ReadSshKey(CertificateEncoding.wc(store)); return;
+        case 6: ReadPemKey(File.ReadAllText(CertificateEncoding.ToText(store))); return;
+        case 14: ReadPpkKey(File.ReadAllLines(CertificateEncoding.ToText(store))); return;
+        case 13: ReadSshKey(File.ReadAllText(CertificateEncoding.ToText(store))); return;
+        case 10: ReadSshKey(CertificateEncoding.ToText(store)); return;
       }
       foreach (X509Certificate2 certificate in CertificateStore.Certificates(type, store, password)) {
-        if (subject == "*" || CertificateEncoding.K(subject, certificate.Subject)) {
+        if (subject == "*" || CertificateEncoding.SameSubject(subject, certificate.Subject)) {
           Take(certificate);
           encoded = certificate.RawData;
           return;
@@ -56,13 +57,13 @@ namespace CertificateSelector {
     /// <summary>A public key file (type 8): a certificate, DER or PEM, or a PEM public key.</summary>
     public CertificateItem(string path) {
       type = 8;
-      store = CertificateEncoding.wp(path);
+      store = CertificateEncoding.ToBytes(path);
       password = "";
       subject = "";
       ReadPublicKey(File.ReadAllBytes(path));
     }
 
-    /// <summary>Public key data (type 9), parsed as a public key file is; Q() keeps it as given.</summary>
+    /// <summary>Public key data (type 9), parsed as a public key file is; GetStore() keeps it as given.</summary>
     public CertificateItem(byte[] data) {
       type = 9;
       store = data;
@@ -71,16 +72,16 @@ namespace CertificateSelector {
       ReadPublicKey(data);
     }
 
-    public int W() { return type; }
-    public byte[] Q() { return store; }
-    public string t() { return password; }
-    public string cj() { return subject; }
-    public string ch() { return issuer; }
-    public string cy() { return expiration; }
-    public byte[] K() { return encoded; }
+    public int GetStoreType() { return type; }
+    public byte[] GetStore() { return store; }
+    public string GetPassword() { return password; }
+    public string GetSubject() { return subject; }
+    public string GetIssuer() { return issuer; }
+    public string GetExpirationDate() { return expiration; }
+    public byte[] GetEncoded() { return encoded; }
 
     /// <summary>A store entry's key is read from its certificate only when asked for, as that is slow.</summary>
-    public string cB() {
+    public string GetPublicKey() {
       if (publicKey == null && type <= 2) {
         publicKey = CertificateParser.ReadCertificate(encoded).GetPublicKey();
       }
@@ -123,7 +124,7 @@ namespace CertificateSelector {
           publicKey = PublicPart((AsymmetricKeyParameter)value);
         } else if (value is BcCertificate) {
           Take(new X509Certificate2(((BcCertificate)value).GetEncoded()));
-          encoded = CertificateEncoding.wp(Pem(value));
+          encoded = CertificateEncoding.ToBytes(Pem(value));
         }
       }
       if (publicKey == null) {
@@ -160,7 +161,7 @@ namespace CertificateSelector {
       publicKey = OpenSshPublicKeyUtilities.ParsePublicKey(Convert.FromBase64String(string.Join("", lines, start + 1, count)));
     }
 
-    /// <summary>An OpenSSH public key line, "type base64-blob comment"; K() is that line.</summary>
+    /// <summary>An OpenSSH public key line, "type base64-blob comment"; GetEncoded() is that line.</summary>
     private void ReadSshKey(string text) {
       string line = text.Trim().Split('\n')[0].Trim();
       string[] parts = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -168,12 +169,12 @@ namespace CertificateSelector {
         throw new FormatException("The data is not an SSH public key.");
       }
       publicKey = OpenSshPublicKeyUtilities.ParsePublicKey(Convert.FromBase64String(parts[1]));
-      encoded = CertificateEncoding.wp(line);
+      encoded = CertificateEncoding.ToBytes(line);
     }
 
-    /// <summary>A certificate (DER or PEM) or a PEM public key; K() is it in PEM.</summary>
+    /// <summary>A certificate (DER or PEM) or a PEM public key; GetEncoded() is it in PEM.</summary>
     private void ReadPublicKey(byte[] data) {
-      string text = CertificateEncoding.wc(data);
+      string text = CertificateEncoding.ToText(data);
       object value = text.Contains("-----BEGIN") ? new PemReader(new StringReader(text)).ReadObject() : CertificateParser.ReadCertificate(data);
       if (value is BcCertificate) {
         Take(new X509Certificate2(((BcCertificate)value).GetEncoded()));
@@ -183,7 +184,7 @@ namespace CertificateSelector {
       } else {
         throw new FormatException("The data is neither a public key nor a certificate.");
       }
-      encoded = CertificateEncoding.wp(Pem(value));
+      encoded = CertificateEncoding.ToBytes(Pem(value));
     }
   }
 }

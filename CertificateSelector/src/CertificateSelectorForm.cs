@@ -1017,19 +1017,19 @@ namespace CertificateSelector {
 
     void ICertificateSink.FireCertChain(byte[] certEncoded, string certSubject, string certIssuer, string certSerialNumber, int trustStatus, int trustInfo){}
     /// <summary>
-    /// Called by certificateStore during Pb() for each certificate. In private key mode, entries
-    /// without a private key are dropped here, so they never reach the list views.
+    /// Called by certificateStore during ListCertificates() for each certificate. In private key
+    /// mode, entries without a private key are dropped here, so they never reach the list views.
     /// </summary>
     void ICertificateSink.FireCertList(byte[] certEncoded, string certSubject, string certIssuer, string certSerialNumber, bool hasPrivateKey) {
       if (!this.privateKeyMode || hasPrivateKey) {
-        certificateItems.Add(new CertificateItem(certificateStore.W(), certificateStore.E(), certificateStore.S(), certSubject));
+        certificateItems.Add(new CertificateItem(certificateStore.GetStoreType(), certificateStore.GetStore(), certificateStore.GetPassword(), certSubject));
       }
     }
     void ICertificateSink.FireKeyList(string keyContainer, int keyType, string algId, int keyLen){}
     void ICertificateSink.FireError(int errorCode, string description) {}
     /// <summary>
-    /// Called during Px()/Pt(). storeNames is only a buffer for LoadStoreNames, which clears it
-    /// before and after use.
+    /// Called during ListUserStores()/ListSystemStores(). storeNames is only a buffer for
+    /// LoadStoreNames, which clears it before and after use.
     /// </summary>
     void ICertificateSink.FireStoreList(string certStore) {
       storeNames.Add(certStore);
@@ -1046,7 +1046,7 @@ namespace CertificateSelector {
       try {
         bool o = a != null;
         if (o) {
-          switch (a.W()) {
+          switch (a.GetStoreType()) {
             case 0: mainTabControl.SelectedTab = userStoreTab; break;
             case 1: mainTabControl.SelectedTab = systemStoreTab; break;
             case 2: mainTabControl.SelectedTab = pfxTab; break;
@@ -1065,7 +1065,7 @@ namespace CertificateSelector {
 
         o = a != null;
         if (o) {
-          switch(a.W()) {
+          switch(a.GetStoreType()) {
             case 0: {
               SelectCertificateInList(userCertificatesList, a);
               break;
@@ -1076,9 +1076,9 @@ namespace CertificateSelector {
             }
             case 2: {
               // A PFX is reopened from its stored path and password, and the item is then matched
-              // again by cj() among the reloaded entries.
-              pfxPathTextBox.Text = CertificateEncoding.wc(a.Q());
-              this.pfxPasswordTextBox.Text = a.t();
+              // again by GetSubject() among the reloaded entries.
+              pfxPathTextBox.Text = CertificateEncoding.ToText(a.GetStore());
+              this.pfxPasswordTextBox.Text = a.GetPassword();
               OpenStore(2, pfxPathTextBox.Text, this.pfxPasswordTextBox.Text);
               ListCertificates(pfxCertificatesList);
               SelectCertificateInList(pfxCertificatesList, a);
@@ -1141,14 +1141,14 @@ namespace CertificateSelector {
     private void LoadStoreNames(int storeType, System.Windows.Forms.ComboBox comboBox) {
       storeNames.Clear();
       comboBox.Items.Clear();
-      certificateStore.N(storeType);
+      certificateStore.SetStoreType(storeType);
       switch(storeType) {
         case 0: {
-          certificateStore.Px();
+          certificateStore.ListUserStores();
           break;
         }
         case 1: {
-          certificateStore.Pt();
+          certificateStore.ListSystemStores();
           break;
         }
       }
@@ -1165,13 +1165,13 @@ namespace CertificateSelector {
     }
 
     /// <summary>
-    /// The type and password are set before f(), so a store opens with the settings for this call
-    /// and not those of an earlier one.
+    /// The type and password are set before SetStore(), so a store opens with the settings for this
+    /// call and not those of an earlier one.
     /// </summary>
     private void OpenStore(int storeType, string store, string password) {
-      certificateStore.N(storeType);
-      certificateStore.y(password);
-      certificateStore.f(CertificateEncoding.wp(store));
+      certificateStore.SetStoreType(storeType);
+      certificateStore.SetPassword(password);
+      certificateStore.SetStore(CertificateEncoding.ToBytes(store));
     }
 
     private void OnUserStoreChanged(object sender, System.EventArgs e)
@@ -1187,22 +1187,23 @@ namespace CertificateSelector {
     }
 
     /// <summary>
-    /// certificateItems is filled only by FireCertList callbacks during Pb(). It is cleared before
-    /// the call so old entries do not mix in, and cleared after because each row keeps its own item
-    /// in Tag. The first row is selected automatically, which enables OK.
+    /// certificateItems is filled only by FireCertList callbacks during
+    /// certificateStore.ListCertificates(). It is cleared before the call so old entries do not mix
+    /// in, and cleared after because each row keeps its own item in Tag. The first row is selected
+    /// automatically, which enables OK.
     /// </summary>
     private void ListCertificates(System.Windows.Forms.ListView a) {
       a.Items.Clear();
       a.Focus();
       certificateItems.Clear();
-      certificateStore.Pb();
+      certificateStore.ListCertificates();
 
       foreach (CertificateItem h in certificateItems) {
         System.Windows.Forms.ListViewItem o = new System.Windows.Forms.ListViewItem();
-        o.Text = h.cj();
-        o.SubItems.Add(h.ch());
+        o.Text = h.GetSubject();
+        o.SubItems.Add(h.GetIssuer());
         // A date that fails to parse throws here, after earlier rows have already been added.
-        o.SubItems.Add(FormatExpirationDate(h.cy()));
+        o.SubItems.Add(FormatExpirationDate(h.GetExpirationDate()));
         o.Tag = h;
         a.Items.Add(o);
       }
@@ -1221,21 +1222,21 @@ namespace CertificateSelector {
       System.Windows.Forms.ListView o = sender as System.Windows.Forms.ListView;
       if (!(o == null || o.SelectedItems.Count <= 0)) {
         selectedCertificate = (CertificateItem)o.SelectedItems[0].Tag;
-        certificateStore.H(selectedCertificate);
+        certificateStore.SetSelectedCertificate(selectedCertificate);
         clearButton.Enabled = okButton.Enabled = true;
       }
     }
 
     /// <summary>
-    /// Items are matched by comparing cj() with CertificateEncoding.K. When several rows match, all
-    /// are selected and the last one becomes selectedCertificate.
+    /// Items are matched by comparing GetSubject() with CertificateEncoding.SameSubject. When several
+    /// rows match, all are selected and the last one becomes selectedCertificate.
     /// </summary>
     private void SelectCertificateInList(System.Windows.Forms.ListView a, CertificateItem h) {
       a.SelectedItems.Clear();
       a.Focus();
       foreach (System.Windows.Forms.ListViewItem o in a.Items) {
         CertificateItem t = (CertificateItem)o.Tag;
-        if (CertificateEncoding.K(h.cj(), t.cj())) {
+        if (CertificateEncoding.SameSubject(h.GetSubject(), t.GetSubject())) {
           o.Selected = true;
           o.Focused = true;
           selectedCertificate = t;
@@ -1297,7 +1298,7 @@ namespace CertificateSelector {
       do {
         try {
           if (DialogResult.OK == a.ShowDialog(this)) {
-            OpenStore(2, pfxPathTextBox.Text, a.Q());
+            OpenStore(2, pfxPathTextBox.Text, a.GetPassword());
             ListCertificates(pfxCertificatesList);
             h = true;
           } else break;
@@ -1306,7 +1307,7 @@ namespace CertificateSelector {
           h = false;
         }
       } while(!h);
-      if (h) this.pfxPasswordTextBox.Text = a.Q();
+      if (h) this.pfxPasswordTextBox.Text = a.GetPassword();
       a.Dispose();
     }
 
@@ -1324,13 +1325,14 @@ namespace CertificateSelector {
     }
 
     /// <summary>
-    /// The text from K(), when not empty, is appended on its own line below cB().
+    /// The text from GetEncoded(), when not empty, is appended on its own line below
+    /// GetPublicKey().
     /// </summary>
     private void ShowPemKey(CertificateItem a) {
-      pemPathTextBox.Text = CertificateEncoding.wc(a.Q());
-      this.pemPasswordTextBox.Text = a.t();
-      pemKeyTextBox.Text = a.cB();
-      string h = CertificateEncoding.wc(a.K());
+      pemPathTextBox.Text = CertificateEncoding.ToText(a.GetStore());
+      this.pemPasswordTextBox.Text = a.GetPassword();
+      pemKeyTextBox.Text = a.GetPublicKey();
+      string h = CertificateEncoding.ToText(a.GetEncoded());
       if (h.Length > 0) {
         pemKeyTextBox.Text += ("\r\n" + h);
       }
@@ -1340,10 +1342,10 @@ namespace CertificateSelector {
 
 
     private void ShowPpkKey(CertificateItem a) {
-      ppkPathTextBox.Text = CertificateEncoding.wc(a.Q());
-      this.ppkPasswordTextBox.Text = a.t();
-      ppkKeyTextBox.Text = a.cB();
-      string h = CertificateEncoding.wc(a.K());
+      ppkPathTextBox.Text = CertificateEncoding.ToText(a.GetStore());
+      this.ppkPasswordTextBox.Text = a.GetPassword();
+      ppkKeyTextBox.Text = a.GetPublicKey();
+      string h = CertificateEncoding.ToText(a.GetEncoded());
       if (h.Length > 0) {
         ppkKeyTextBox.Text += ("\r\n" + h);
       }
@@ -1366,7 +1368,7 @@ namespace CertificateSelector {
           if (x) {
             ShowPublicKey(null);
           } else {
-            ShowPublicKey(new CertificateItem(CertificateEncoding.wp(o)));
+            ShowPublicKey(new CertificateItem(CertificateEncoding.ToBytes(o)));
           }
         }catch (System.Exception t) {
           System.Windows.Forms.MessageBox.Show(this, t.Message, "Error Parsing Public Key Data",
@@ -1376,20 +1378,20 @@ namespace CertificateSelector {
     }
 
     /// <summary>
-    /// An item whose W() is 8 shows its path and K() data. Any other item has no path, and its Q()
-    /// text is shown as the data. Modified is reset so the programmatic Text change is not parsed
-    /// as an edit.
+    /// An item whose GetStoreType() is 8 shows its path and GetEncoded() data. Any other item has no
+    /// path, and its GetStore() text is shown as the data. Modified is reset so the programmatic Text
+    /// change is not parsed as an edit.
     /// </summary>
     private void ShowPublicKey(CertificateItem a) {
       bool h = a != null;
       if (h) { 
-        h = a.W() == 8;
+        h = a.GetStoreType() == 8;
         if (h) {
-          publicKeyPathTextBox.Text = CertificateEncoding.wc(a.Q());
-          publicKeyDataTextBox.Text = CertificateEncoding.wc(a.K());
+          publicKeyPathTextBox.Text = CertificateEncoding.ToText(a.GetStore());
+          publicKeyDataTextBox.Text = CertificateEncoding.ToText(a.GetEncoded());
         } else {
           publicKeyPathTextBox.Text = "";
-          publicKeyDataTextBox.Text = CertificateEncoding.wc(a.Q());
+          publicKeyDataTextBox.Text = CertificateEncoding.ToText(a.GetStore());
         }
         okButton.Enabled = clearButton.Enabled = true;
       }
@@ -1414,7 +1416,7 @@ namespace CertificateSelector {
           if (x) {
             ShowSshKey(null);
           } else {
-            ShowSshKey(new CertificateItem(10, CertificateEncoding.wp(o), "", "*"));
+            ShowSshKey(new CertificateItem(10, CertificateEncoding.ToBytes(o), "", "*"));
           }
         } catch (System.Exception t) {
           System.Windows.Forms.MessageBox.Show(this, t.Message, "Error Parsing SSH Public Key Data",
@@ -1425,7 +1427,7 @@ namespace CertificateSelector {
 
     private void ShowSshKey(CertificateItem a) {
       if (a != null) {
-        sshKeyDataTextBox.Text = CertificateEncoding.wc(a.K());
+        sshKeyDataTextBox.Text = CertificateEncoding.ToText(a.GetEncoded());
         okButton.Enabled = clearButton.Enabled = true;
       }
       else {
@@ -1474,19 +1476,19 @@ namespace CertificateSelector {
     }
 
     /// <summary>
-    /// On failure, userIdentity.H() is called with no arguments before the error is shown.
+    /// On failure, userIdentity.Undo() is called before the error is shown.
     /// </summary>
     private void OnChangeUserClick(object sender, System.EventArgs e) {
       try {
         using (UserChangeDialog o = new UserChangeDialog()) {
-          o.K(this.GetResourceManager());
+          o.SetResourceManager(this.GetResourceManager());
           if (o.ShowDialog(this) == System.Windows.Forms.DialogResult.OK) {
-            userIdentity.H(o.S(), o.b());
+            userIdentity.Impersonate(o.GetAccount(), o.GetPassword());
             LoadUserStores();
           }
         }
       } catch (System.Exception t) {
-        userIdentity.H();
+        userIdentity.Undo();
         System.Windows.Forms.MessageBox.Show(this, t.Message, "Failed User Change",
                           System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
       }

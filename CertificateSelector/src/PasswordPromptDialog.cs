@@ -2,7 +2,7 @@ using System.Windows.Forms;
 
 namespace CertificateSelector {
   /// <summary>
-  /// Asks for the password of a PFX file; Q() gives what was typed.
+  /// Asks for the password of a PFX file; GetPassword() gives what was typed.
   /// </summary>
   internal class PasswordPromptDialog : System.Windows.Forms.Form {
     protected System.Windows.Forms.Label passwordLabel;
@@ -14,7 +14,7 @@ namespace CertificateSelector {
       InitializeComponent();
     }
 
-    public string Q() { return passwordTextBox.Text; }
+    public string GetPassword() { return passwordTextBox.Text; }
 
     private void InitializeComponent() {
       passwordLabel = new System.Windows.Forms.Label();

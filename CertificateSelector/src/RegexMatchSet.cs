@@ -15,10 +15,10 @@ namespace CertificateSelector {
     }
 
     /// <summary>Whether anything matched.</summary>
-    public bool u() { return matches.Count > 0; }
+    public bool HasMatches() { return matches.Count > 0; }
 
     /// <summary>The source with every match replaced; substitutions such as $1 are honoured.</summary>
-    public string Q(string replacement) {
+    public string Replace(string replacement) {
       StringBuilder result = new StringBuilder();
       int last = 0;
       foreach (Match match in matches) {

@@ -98,10 +98,10 @@ namespace CertificateSelector {
 			// applies.
 			RegexPattern regex = new RegexPattern(pattern, 0);
 			RegexMatchSet matches = regex.Matches(source);
-			if(!matches.u()) {
+			if(!matches.HasMatches()) {
 				return source;
 			}
-			return matches.Q(replacement);
+			return matches.Replace(replacement);
 		}
 	}
 }

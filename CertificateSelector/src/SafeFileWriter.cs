@@ -8,7 +8,7 @@ internal sealed class SafeFileWriter : StreamWriterBase {
 	internal SafeFileWriter(string path, bool append, System.IO.FileShare share) {
 		try {
 			// Create truncates an existing file; Append keeps its contents.
-			f = FileOpener.J(path, append ? System.IO.FileMode.Append : System.IO.FileMode.Create, System.IO.FileAccess.Write, share);
+			stream = FileOpener.Open(path, append ? System.IO.FileMode.Append : System.IO.FileMode.Create, System.IO.FileAccess.Write, share);
 		}
 		catch (System.Exception exception) {
 			// Any failure becomes an IOException keeping the original message and exception as

@@ -1,13 +1,13 @@
 namespace CertificateSelector {
   /// <summary>
-  /// A TextWriter over the stream that the derived class opens into f; disposing it closes the stream.
+  /// A TextWriter over the stream that the derived class opens into stream; disposing it closes the stream.
   /// </summary>
   internal abstract class StreamWriterBase : System.IO.TextWriter {
-    protected System.IO.Stream f;
+    protected System.IO.Stream stream;
     private System.IO.StreamWriter writer;
 
     private System.IO.StreamWriter Writer {
-      get { return writer ?? (writer = new System.IO.StreamWriter(f)); }
+      get { return writer ?? (writer = new System.IO.StreamWriter(stream)); }
     }
 
     public override System.Text.Encoding Encoding { get { return Writer.Encoding; } }
@@ -19,9 +19,9 @@ namespace CertificateSelector {
     public override void Flush() { Writer.Flush(); }
 
     protected override void Dispose(bool disposing) {
-      if (disposing && f != null) {
+      if (disposing && stream != null) {
         if (writer != null) writer.Dispose();
-        f.Dispose();
+        stream.Dispose();
       }
       base.Dispose(disposing);
     }

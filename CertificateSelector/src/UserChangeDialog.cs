@@ -2,7 +2,8 @@ using System.Windows.Forms;
 
 namespace CertificateSelector {
   /// <summary>
-  /// Asks for the account whose stores are listed and its password: S() the account, b() the password.
+  /// Asks for the account whose stores are listed and its password: GetAccount() the account, GetPassword()
+  /// the password.
   /// </summary>
   internal class UserChangeDialog : System.Windows.Forms.Form {
     protected System.Windows.Forms.Label accountLabel;
@@ -17,12 +18,12 @@ namespace CertificateSelector {
       InitializeComponent();
     }
 
-    public string S() { return accountTextBox.Text; }
+    public string GetAccount() { return accountTextBox.Text; }
 
-    public string b() { return passwordTextBox.Text; }
+    public string GetPassword() { return passwordTextBox.Text; }
 
     /// <summary>Takes the caller's resource manager, which may be null.</summary>
-    public void K(System.Resources.ResourceManager a) { resourceManager = a; }
+    public void SetResourceManager(System.Resources.ResourceManager resourceManager) { this.resourceManager = resourceManager; }
 
     private void InitializeComponent() {
       accountLabel = new System.Windows.Forms.Label();

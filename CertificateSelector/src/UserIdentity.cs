@@ -11,18 +11,18 @@ namespace CertificateSelector {
     /// Acts as the account; an unknown account throws. WindowsIdentity takes the account alone, so the
     /// password is not checked here.
     /// </summary>
-    internal void H(string account, string password) {
+    internal void Impersonate(string account, string password) {
       WindowsIdentity identity = new WindowsIdentity(account);
       // Mono gives an unknown account an identity with no name rather than throwing.
       if (identity.Name.Length == 0) {
         throw new System.Security.SecurityException("The account " + account + " is unknown.");
       }
-      H();
+      Undo();
       context = identity.Impersonate();
     }
 
     /// <summary>Goes back to the process's own identity.</summary>
-    internal void H() {
+    internal void Undo() {
       if (context != null) {
         context.Undo();
         context = null;
