@@ -995,19 +995,16 @@ namespace CertificateSelector {
     /// tab is chosen again.
     /// </summary>
     private void OnTabChanged(object sender, System.EventArgs e) {
-      bool o = !this.DesignMode;
-      if (!o) {
+      if (this.DesignMode) {
         return;
       }
       okButton.Enabled = false;
-      o = !(mainTabControl.SelectedTab == systemStoreTab);
-      if (!o) {
+      if (mainTabControl.SelectedTab == systemStoreTab) {
         LoadStoreNames(1, systemStoreComboBox);
       }
       else
       {
-        o = !(mainTabControl.SelectedTab == userStoreTab);
-        if (!o) {
+        if (mainTabControl.SelectedTab == userStoreTab) {
           LoadUserStores();
         }
       }
@@ -1042,11 +1039,10 @@ namespace CertificateSelector {
     /// replaces the list contents. A null item falls back to the system store tab. Any failure is
     /// shown as a message and leaves the form as far as it got.
     /// </summary>
-    protected void SetSelectedCertificate(CertificateItem a) {
+    protected void SetSelectedCertificate(CertificateItem certificate) {
       try {
-        bool o = a != null;
-        if (o) {
-          switch (a.GetStoreType()) {
+        if (certificate != null) {
+          switch (certificate.GetStoreType()) {
             case 0: mainTabControl.SelectedTab = userStoreTab; break;
             case 1: mainTabControl.SelectedTab = systemStoreTab; break;
             case 2: mainTabControl.SelectedTab = pfxTab; break;
@@ -1063,56 +1059,55 @@ namespace CertificateSelector {
         }
         OnTabChanged(null, null);
 
-        o = a != null;
-        if (o) {
-          switch(a.GetStoreType()) {
+        if (certificate != null) {
+          switch(certificate.GetStoreType()) {
             case 0: {
-              SelectCertificateInList(userCertificatesList, a);
+              SelectCertificateInList(userCertificatesList, certificate);
               break;
             }
             case 1: {
-              SelectCertificateInList(this.systemCertificatesList, a);
+              SelectCertificateInList(this.systemCertificatesList, certificate);
               break;
             }
             case 2: {
               // A PFX is reopened from its stored path and password, and the item is then matched
               // again by GetSubject() among the reloaded entries.
-              pfxPathTextBox.Text = CertificateEncoding.ToText(a.GetStore());
-              this.pfxPasswordTextBox.Text = a.GetPassword();
+              pfxPathTextBox.Text = CertificateEncoding.ToText(certificate.GetStore());
+              this.pfxPasswordTextBox.Text = certificate.GetPassword();
               OpenStore(2, pfxPathTextBox.Text, this.pfxPasswordTextBox.Text);
               ListCertificates(pfxCertificatesList);
-              SelectCertificateInList(pfxCertificatesList, a);
+              SelectCertificateInList(pfxCertificatesList, certificate);
               break;
             }
             case 6: {
-              ShowPemKey(a);
+              ShowPemKey(certificate);
               break;
             }
             case 14: {
-              ShowPpkKey(a);
+              ShowPpkKey(certificate);
               break;
             }
             case 8: {
-              ShowPublicKey(a);
+              ShowPublicKey(certificate);
               break;
             }
             case 9: {
-              ShowPublicKey(a);
+              ShowPublicKey(certificate);
               break;
             }
             case 10: {
-              ShowSshKey(a);
+              ShowSshKey(certificate);
               break;
             }
             case 13: {
-              ShowSshKey(a);
+              ShowSshKey(certificate);
               break;
             }
           }
         }
 
-      }catch (System.Exception h) {
-        System.Windows.Forms.MessageBox.Show(this, h.Message, "Error Reloading Certificate",
+      }catch (System.Exception exception) {
+        System.Windows.Forms.MessageBox.Show(this, exception.Message, "Error Reloading Certificate",
                           System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
       }
     }
@@ -1122,13 +1117,13 @@ namespace CertificateSelector {
     /// versus just "name".
     /// </summary>
     private void LoadUserStores() {
-      string a = System.Environment.UserDomainName;
-      string h = System.Environment.UserName;
-      if (a.Length > 0) {
-        currentUserLabel.Text = a + "\\" + h;
+      string domain = System.Environment.UserDomainName;
+      string user = System.Environment.UserName;
+      if (domain.Length > 0) {
+        currentUserLabel.Text = domain + "\\" + user;
       }
       else {
-        currentUserLabel.Text = h;
+        currentUserLabel.Text = user;
       }
       LoadStoreNames(0, userStoreComboBox);
     }
@@ -1153,12 +1148,11 @@ namespace CertificateSelector {
         }
       }
 
-      foreach (string o in storeNames) {
-        comboBox.Items.Add(o);
+      foreach (string name in storeNames) {
+        comboBox.Items.Add(name);
       }
 
-      bool t = comboBox.Items.Count > 0;
-      if (t) {
+      if (comboBox.Items.Count > 0) {
         comboBox.SelectedIndex = 0;
       }
       storeNames.Clear();
@@ -1192,26 +1186,25 @@ namespace CertificateSelector {
     /// in, and cleared after because each row keeps its own item in Tag. The first row is selected
     /// automatically, which enables OK.
     /// </summary>
-    private void ListCertificates(System.Windows.Forms.ListView a) {
-      a.Items.Clear();
-      a.Focus();
+    private void ListCertificates(System.Windows.Forms.ListView list) {
+      list.Items.Clear();
+      list.Focus();
       certificateItems.Clear();
       certificateStore.ListCertificates();
 
-      foreach (CertificateItem h in certificateItems) {
-        System.Windows.Forms.ListViewItem o = new System.Windows.Forms.ListViewItem();
-        o.Text = h.GetSubject();
-        o.SubItems.Add(h.GetIssuer());
+      foreach (CertificateItem certificate in certificateItems) {
+        System.Windows.Forms.ListViewItem row = new System.Windows.Forms.ListViewItem();
+        row.Text = certificate.GetSubject();
+        row.SubItems.Add(certificate.GetIssuer());
         // A date that fails to parse throws here, after earlier rows have already been added.
-        o.SubItems.Add(FormatExpirationDate(h.GetExpirationDate()));
-        o.Tag = h;
-        a.Items.Add(o);
+        row.SubItems.Add(FormatExpirationDate(certificate.GetExpirationDate()));
+        row.Tag = certificate;
+        list.Items.Add(row);
       }
       certificateItems.Clear();
 
-      bool x = a.Items.Count > 0;
-      if (x) {
-        SelectCertificateInList(a, (CertificateItem)a.Items[0].Tag);
+      if (list.Items.Count > 0) {
+        SelectCertificateInList(list, (CertificateItem)list.Items[0].Tag);
       }
     }
 
@@ -1219,9 +1212,9 @@ namespace CertificateSelector {
     /// Clicking empty space leaves SelectedItems empty, so the earlier selection is kept.
     /// </summary>
     private void OnCertificateListClick(object sender, System.EventArgs e) {
-      System.Windows.Forms.ListView o = sender as System.Windows.Forms.ListView;
-      if (!(o == null || o.SelectedItems.Count <= 0)) {
-        selectedCertificate = (CertificateItem)o.SelectedItems[0].Tag;
+      System.Windows.Forms.ListView list = sender as System.Windows.Forms.ListView;
+      if (!(list == null || list.SelectedItems.Count <= 0)) {
+        selectedCertificate = (CertificateItem)list.SelectedItems[0].Tag;
         certificateStore.SetSelectedCertificate(selectedCertificate);
         clearButton.Enabled = okButton.Enabled = true;
       }
@@ -1231,15 +1224,15 @@ namespace CertificateSelector {
     /// Items are matched by comparing GetSubject() with CertificateEncoding.SameSubject. When several
     /// rows match, all are selected and the last one becomes selectedCertificate.
     /// </summary>
-    private void SelectCertificateInList(System.Windows.Forms.ListView a, CertificateItem h) {
-      a.SelectedItems.Clear();
-      a.Focus();
-      foreach (System.Windows.Forms.ListViewItem o in a.Items) {
-        CertificateItem t = (CertificateItem)o.Tag;
-        if (CertificateEncoding.SameSubject(h.GetSubject(), t.GetSubject())) {
-          o.Selected = true;
-          o.Focused = true;
-          selectedCertificate = t;
+    private void SelectCertificateInList(System.Windows.Forms.ListView list, CertificateItem certificate) {
+      list.SelectedItems.Clear();
+      list.Focus();
+      foreach (System.Windows.Forms.ListViewItem row in list.Items) {
+        CertificateItem listed = (CertificateItem)row.Tag;
+        if (CertificateEncoding.SameSubject(certificate.GetSubject(), listed.GetSubject())) {
+          row.Selected = true;
+          row.Focused = true;
+          selectedCertificate = listed;
           clearButton.Enabled = okButton.Enabled = true;
         }
       }
@@ -1251,10 +1244,8 @@ namespace CertificateSelector {
     /// PEM filter depends on privateKeyMode.
     /// </summary>
     private void OnBrowseClick(object sender, System.EventArgs e) {
-      bool t = sender != pfxOpenButton;
-      if (!t) {
-        t = !BrowseForFile(pfxPathTextBox, "PFX Files (*.pfx;*.p12)|*.pfx;*.p12");
-        if (!t) {
+      if (sender == pfxOpenButton) {
+        if (BrowseForFile(pfxPathTextBox, "PFX Files (*.pfx;*.p12)|*.pfx;*.p12")) {
           try {
             OpenStore(2, pfxPathTextBox.Text, this.pfxPasswordTextBox.Text);
             ListCertificates(pfxCertificatesList);
@@ -1264,20 +1255,16 @@ namespace CertificateSelector {
           }
         }
       } else {
-        t = !(sender == publicKeyBrowseButton);
-        if (!t) {
+        if (sender == publicKeyBrowseButton) {
           BrowseForFile(publicKeyPathTextBox, "Certificate Files (*.cer;*.der)|*.cer;*.der");
         } else {
-          t = !(sender == this.sshBrowseButton);
-          if (!t) {
+          if (sender == this.sshBrowseButton) {
             BrowseForFile(this.sshPathTextBox, "SSH Public Key Files (*)|*");
           } else {
-            t = !(sender == this.ppkBrowseButton);
-            if (!t) {
+            if (sender == this.ppkBrowseButton) {
               BrowseForFile(ppkPathTextBox, "PuTTY Private Key Files (*.ppk)|*.ppk");
             } else {
-              t = !this.privateKeyMode;
-              if (!t) {
+              if (this.privateKeyMode) {
                 BrowseForFile(pemPathTextBox, "Private Key Files (*.pem;*.priv)|*.pem;*.priv");
               } else {
                 BrowseForFile(pemPathTextBox, "Public Key Files (*.pem;*.pub)|*.pem;*.pub|Private Key Files (*.priv)|*.priv");
@@ -1293,32 +1280,32 @@ namespace CertificateSelector {
     /// the dialog again. The password box is updated only after a successful open.
     /// </summary>
     private void PromptPfxPassword() {
-      PasswordPromptDialog a = new PasswordPromptDialog();
-      bool h = false;
+      PasswordPromptDialog dialog = new PasswordPromptDialog();
+      bool opened = false;
       do {
         try {
-          if (DialogResult.OK == a.ShowDialog(this)) {
-            OpenStore(2, pfxPathTextBox.Text, a.GetPassword());
+          if (DialogResult.OK == dialog.ShowDialog(this)) {
+            OpenStore(2, pfxPathTextBox.Text, dialog.GetPassword());
             ListCertificates(pfxCertificatesList);
-            h = true;
+            opened = true;
           } else break;
         }
         catch {
-          h = false;
+          opened = false;
         }
-      } while(!h);
-      if (h) this.pfxPasswordTextBox.Text = a.GetPassword();
-      a.Dispose();
+      } while(!opened);
+      if (opened) this.pfxPasswordTextBox.Text = dialog.GetPassword();
+      dialog.Dispose();
     }
 
     /// <summary>
     /// Every filter gets an All Files entry appended. Returns false on cancel, leaving the text box
     /// unchanged.
     /// </summary>
-    private bool BrowseForFile(System.Windows.Forms.TextBox a, string h) {
-      this.fileOpenDialog.Filter = h + "|All Files (*.*)|*.*";
+    private bool BrowseForFile(System.Windows.Forms.TextBox textBox, string filter) {
+      this.fileOpenDialog.Filter = filter + "|All Files (*.*)|*.*";
       if (this.fileOpenDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
-        a.Text = this.fileOpenDialog.FileName;
+        textBox.Text = this.fileOpenDialog.FileName;
         return true;
       }
       return false;
@@ -1328,28 +1315,28 @@ namespace CertificateSelector {
     /// The text from GetEncoded(), when not empty, is appended on its own line below
     /// GetPublicKey().
     /// </summary>
-    private void ShowPemKey(CertificateItem a) {
-      pemPathTextBox.Text = CertificateEncoding.ToText(a.GetStore());
-      this.pemPasswordTextBox.Text = a.GetPassword();
-      pemKeyTextBox.Text = a.GetPublicKey();
-      string h = CertificateEncoding.ToText(a.GetEncoded());
-      if (h.Length > 0) {
-        pemKeyTextBox.Text += ("\r\n" + h);
+    private void ShowPemKey(CertificateItem certificate) {
+      pemPathTextBox.Text = CertificateEncoding.ToText(certificate.GetStore());
+      this.pemPasswordTextBox.Text = certificate.GetPassword();
+      pemKeyTextBox.Text = certificate.GetPublicKey();
+      string encoded = CertificateEncoding.ToText(certificate.GetEncoded());
+      if (encoded.Length > 0) {
+        pemKeyTextBox.Text += ("\r\n" + encoded);
       }
-      selectedCertificate = a;
+      selectedCertificate = certificate;
       clearButton.Enabled = okButton.Enabled = true;
     }
 
 
-    private void ShowPpkKey(CertificateItem a) {
-      ppkPathTextBox.Text = CertificateEncoding.ToText(a.GetStore());
-      this.ppkPasswordTextBox.Text = a.GetPassword();
-      ppkKeyTextBox.Text = a.GetPublicKey();
-      string h = CertificateEncoding.ToText(a.GetEncoded());
-      if (h.Length > 0) {
-        ppkKeyTextBox.Text += ("\r\n" + h);
+    private void ShowPpkKey(CertificateItem certificate) {
+      ppkPathTextBox.Text = CertificateEncoding.ToText(certificate.GetStore());
+      this.ppkPasswordTextBox.Text = certificate.GetPassword();
+      ppkKeyTextBox.Text = certificate.GetPublicKey();
+      string encoded = CertificateEncoding.ToText(certificate.GetEncoded());
+      if (encoded.Length > 0) {
+        ppkKeyTextBox.Text += ("\r\n" + encoded);
       }
-      selectedCertificate = a;
+      selectedCertificate = certificate;
       clearButton.Enabled = okButton.Enabled = true;
     }
 
@@ -1359,19 +1346,17 @@ namespace CertificateSelector {
     /// disables OK and Clear.
     /// </summary>
     private void OnPublicKeyDataChanged(object sender, System.EventArgs e) {
-      string o;
-      bool x = publicKeyDataTextBox.Modified;
-      if (x) {
+      string text;
+      if (publicKeyDataTextBox.Modified) {
         try {
-          o = publicKeyDataTextBox.Text; 
-          x = o.Length == 0;
-          if (x) {
+          text = publicKeyDataTextBox.Text; 
+          if (text.Length == 0) {
             ShowPublicKey(null);
           } else {
-            ShowPublicKey(new CertificateItem(CertificateEncoding.ToBytes(o)));
+            ShowPublicKey(new CertificateItem(CertificateEncoding.ToBytes(text)));
           }
-        }catch (System.Exception t) {
-          System.Windows.Forms.MessageBox.Show(this, t.Message, "Error Parsing Public Key Data",
+        }catch (System.Exception exception) {
+          System.Windows.Forms.MessageBox.Show(this, exception.Message, "Error Parsing Public Key Data",
                           System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
         }
       }
@@ -1382,16 +1367,14 @@ namespace CertificateSelector {
     /// path, and its GetStore() text is shown as the data. Modified is reset so the programmatic Text
     /// change is not parsed as an edit.
     /// </summary>
-    private void ShowPublicKey(CertificateItem a) {
-      bool h = a != null;
-      if (h) { 
-        h = a.GetStoreType() == 8;
-        if (h) {
-          publicKeyPathTextBox.Text = CertificateEncoding.ToText(a.GetStore());
-          publicKeyDataTextBox.Text = CertificateEncoding.ToText(a.GetEncoded());
+    private void ShowPublicKey(CertificateItem certificate) {
+      if (certificate != null) { 
+        if (certificate.GetStoreType() == 8) {
+          publicKeyPathTextBox.Text = CertificateEncoding.ToText(certificate.GetStore());
+          publicKeyDataTextBox.Text = CertificateEncoding.ToText(certificate.GetEncoded());
         } else {
           publicKeyPathTextBox.Text = "";
-          publicKeyDataTextBox.Text = CertificateEncoding.ToText(a.GetStore());
+          publicKeyDataTextBox.Text = CertificateEncoding.ToText(certificate.GetStore());
         }
         okButton.Enabled = clearButton.Enabled = true;
       }
@@ -1399,7 +1382,7 @@ namespace CertificateSelector {
         okButton.Enabled = clearButton.Enabled = false;
       }
       publicKeyDataTextBox.Modified = false;
-      selectedCertificate = a;
+      selectedCertificate = certificate;
     }
 
     /// <summary>
@@ -1407,27 +1390,25 @@ namespace CertificateSelector {
     /// opened through OnOpenClick uses 13.
     /// </summary>
     private void OnSshKeyDataChanged(object sender, System.EventArgs e) {
-      string o;
-      bool x = sshKeyDataTextBox.Modified;
-      if (x) {
+      string text;
+      if (sshKeyDataTextBox.Modified) {
         try {
-          o = sshKeyDataTextBox.Text;
-          x = o.Length == 0;
-          if (x) {
+          text = sshKeyDataTextBox.Text;
+          if (text.Length == 0) {
             ShowSshKey(null);
           } else {
-            ShowSshKey(new CertificateItem(10, CertificateEncoding.ToBytes(o), "", "*"));
+            ShowSshKey(new CertificateItem(10, CertificateEncoding.ToBytes(text), "", "*"));
           }
-        } catch (System.Exception t) {
-          System.Windows.Forms.MessageBox.Show(this, t.Message, "Error Parsing SSH Public Key Data",
+        } catch (System.Exception exception) {
+          System.Windows.Forms.MessageBox.Show(this, exception.Message, "Error Parsing SSH Public Key Data",
                     System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
         }
       }
     }
 
-    private void ShowSshKey(CertificateItem a) {
-      if (a != null) {
-        sshKeyDataTextBox.Text = CertificateEncoding.ToText(a.GetEncoded());
+    private void ShowSshKey(CertificateItem certificate) {
+      if (certificate != null) {
+        sshKeyDataTextBox.Text = CertificateEncoding.ToText(certificate.GetEncoded());
         okButton.Enabled = clearButton.Enabled = true;
       }
       else {
@@ -1435,7 +1416,7 @@ namespace CertificateSelector {
       }
       // Resetting Modified keeps the Text assignment above from counting as a user edit.
       sshKeyDataTextBox.Modified = false;
-      selectedCertificate = a;
+      selectedCertificate = certificate;
     }
 
     /// <summary>
@@ -1444,33 +1425,29 @@ namespace CertificateSelector {
     /// </summary>
     private void OnOpenClick(object sender, System.EventArgs e) {
       try {
-        bool t = sender != pemOpenButton;
-        if (!t) {
+        if (sender == pemOpenButton) {
           ShowPemKey(new CertificateItem(6, pemPathTextBox.Text, this.pemPasswordTextBox.Text, "*"));
           return;
         }
 
-        t = sender != ppkOpenButton;
-        if (!t) {
+        if (sender == ppkOpenButton) {
           ShowPpkKey(new CertificateItem(14, ppkPathTextBox.Text, this.ppkPasswordTextBox.Text, "*"));
           return;
         }
 
-        t = sender != publicKeyOpenButton;
-        if (!t) {
+        if (sender == publicKeyOpenButton) {
           ShowPublicKey(new CertificateItem(publicKeyPathTextBox.Text));
           return;
         }
 
-        t = sender != this.sshOpenButton;
-        if (!t) {
+        if (sender == this.sshOpenButton) {
           ShowSshKey(new CertificateItem(13, this.sshPathTextBox.Text, "", "*"));
           return;
         }
 
 
-      } catch (System.Exception o) {
-        System.Windows.Forms.MessageBox.Show(this, o.Message, "Error Opening File",
+      } catch (System.Exception exception) {
+        System.Windows.Forms.MessageBox.Show(this, exception.Message, "Error Opening File",
                           System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
       }
     }
@@ -1480,16 +1457,16 @@ namespace CertificateSelector {
     /// </summary>
     private void OnChangeUserClick(object sender, System.EventArgs e) {
       try {
-        using (UserChangeDialog o = new UserChangeDialog()) {
-          o.SetResourceManager(this.GetResourceManager());
-          if (o.ShowDialog(this) == System.Windows.Forms.DialogResult.OK) {
-            userIdentity.Impersonate(o.GetAccount(), o.GetPassword());
+        using (UserChangeDialog dialog = new UserChangeDialog()) {
+          dialog.SetResourceManager(this.GetResourceManager());
+          if (dialog.ShowDialog(this) == System.Windows.Forms.DialogResult.OK) {
+            userIdentity.Impersonate(dialog.GetAccount(), dialog.GetPassword());
             LoadUserStores();
           }
         }
-      } catch (System.Exception t) {
+      } catch (System.Exception exception) {
         userIdentity.Undo();
-        System.Windows.Forms.MessageBox.Show(this, t.Message, "Failed User Change",
+        System.Windows.Forms.MessageBox.Show(this, exception.Message, "Failed User Change",
                           System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
       }
     }
