@@ -259,12 +259,12 @@ namespace CertificateSelector {
                              AnchorStyles.Left |
                              AnchorStyles.Right;
       mainTabControl.Controls.Add(systemStoreTab);
-      mainTabControl.Controls.Add((Control)userStoreTab);
-      mainTabControl.Controls.Add((Control)pfxTab);
-      mainTabControl.Controls.Add((Control)this.pemTab);
-      mainTabControl.Controls.Add((Control)ppkTab);
-      mainTabControl.Controls.Add((Control)publicKeyTab);
-      mainTabControl.Controls.Add((Control)sshPublicKeyTab);
+      mainTabControl.Controls.Add(userStoreTab);
+      mainTabControl.Controls.Add(pfxTab);
+      mainTabControl.Controls.Add(this.pemTab);
+      mainTabControl.Controls.Add(ppkTab);
+      mainTabControl.Controls.Add(publicKeyTab);
+      mainTabControl.Controls.Add(sshPublicKeyTab);
       mainTabControl.Location = new System.Drawing.Point(12, 12);
       mainTabControl.Name = "i";
       mainTabControl.SelectedIndex = 0;
@@ -274,8 +274,8 @@ namespace CertificateSelector {
       // 
       // systemStoreTab
       // 
-      systemStoreTab.Controls.Add((Control)systemCertificatesGroup);
-      systemStoreTab.Controls.Add((Control)this.systemStoreGroup);
+      systemStoreTab.Controls.Add(systemCertificatesGroup);
+      systemStoreTab.Controls.Add(this.systemStoreGroup);
       systemStoreTab.Location = new System.Drawing.Point(4, 22);
       systemStoreTab.Name = "j";
       systemStoreTab.Size = new System.Drawing.Size(580, 290);
@@ -337,7 +337,7 @@ namespace CertificateSelector {
       // 
       this.systemStoreGroup.Anchor = (AnchorStyles) AnchorStyles.Top |
                       AnchorStyles.Left | AnchorStyles.Right;
-      this.systemStoreGroup.Controls.Add((Control)systemStoreComboBox);
+      this.systemStoreGroup.Controls.Add(systemStoreComboBox);
       this.systemStoreGroup.Location = new System.Drawing.Point(3, 3);
       this.systemStoreGroup.Name = "Y";
       this.systemStoreGroup.Size = new System.Drawing.Size(574, 46);
@@ -357,9 +357,9 @@ namespace CertificateSelector {
       //
       // userStoreTab
       // 
-      userStoreTab.Controls.Add((Control)userAccountGroup);
-      userStoreTab.Controls.Add((Control)userCertificatesGroup);
-      userStoreTab.Controls.Add((Control)userStoreGroup);
+      userStoreTab.Controls.Add(userAccountGroup);
+      userStoreTab.Controls.Add(userCertificatesGroup);
+      userStoreTab.Controls.Add(userStoreGroup);
       userStoreTab.Location = new System.Drawing.Point(4, 22);
       userStoreTab.Name = "R";
       userStoreTab.Size = new System.Drawing.Size(580, 290);
@@ -369,8 +369,8 @@ namespace CertificateSelector {
       // userAccountGroup
       // 
       userAccountGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Right);
-      userAccountGroup.Controls.Add((Control)currentUserLabel);
-      userAccountGroup.Controls.Add((Control)this.changeUserButton); 
+      userAccountGroup.Controls.Add(currentUserLabel);
+      userAccountGroup.Controls.Add(this.changeUserButton); 
       userAccountGroup.Location = new System.Drawing.Point(329, 3);
       userAccountGroup.Name = "kN";
       userAccountGroup.Size = new System.Drawing.Size(248, 46);
@@ -399,7 +399,7 @@ namespace CertificateSelector {
       // userCertificatesGroup
       // 
       userCertificatesGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-      userCertificatesGroup.Controls.Add((Control)userCertificatesList);
+      userCertificatesGroup.Controls.Add(userCertificatesList);
       userCertificatesGroup.Location = new System.Drawing.Point(3, 55);
       userCertificatesGroup.Name = "kT";
       userCertificatesGroup.Size = new System.Drawing.Size(574, 232);
@@ -439,7 +439,7 @@ namespace CertificateSelector {
       // userStoreGroup
       // 
       userStoreGroup.Anchor = (AnchorStyles)AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-      userStoreGroup.Controls.Add((Control)userStoreComboBox);
+      userStoreGroup.Controls.Add(userStoreComboBox);
       userStoreGroup.Location = new System.Drawing.Point(3, 3);
       userStoreGroup.Name = "ke";
       userStoreGroup.Size = new System.Drawing.Size(320, 46);
@@ -458,8 +458,8 @@ namespace CertificateSelector {
       // 
       // pfxTab
       // 
-      pfxTab.Controls.Add((Control)pfxCertificatesGroup);
-      pfxTab.Controls.Add((Control)pfxFileGroup);
+      pfxTab.Controls.Add(pfxCertificatesGroup);
+      pfxTab.Controls.Add(pfxFileGroup);
       pfxTab.Location = new System.Drawing.Point(4, 22);
       pfxTab.Name = "O";
       pfxTab.Size = new System.Drawing.Size(580, 290);
@@ -469,7 +469,7 @@ namespace CertificateSelector {
       // pfxCertificatesGroup
       // 
       pfxCertificatesGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-      pfxCertificatesGroup.Controls.Add((Control)pfxCertificatesList);
+      pfxCertificatesGroup.Controls.Add(pfxCertificatesList);
       pfxCertificatesGroup.Location = new System.Drawing.Point(3, 83);
       pfxCertificatesGroup.Name = "kd";
       pfxCertificatesGroup.Size = new System.Drawing.Size(574, 204);
@@ -509,12 +509,12 @@ namespace CertificateSelector {
       // pfxFileGroup
       // 
       pfxFileGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
-      pfxFileGroup.Controls.Add((Control)showPasswordCheckBox);
-      pfxFileGroup.Controls.Add((Control)pfxPasswordLabel);
-      pfxFileGroup.Controls.Add((Control)pfxPathTextBox);
-      pfxFileGroup.Controls.Add((Control)this.pfxPasswordTextBox);
-      pfxFileGroup.Controls.Add((Control)pfxOpenButton);
-      pfxFileGroup.Controls.Add((Control)pfxLocationLabel);
+      pfxFileGroup.Controls.Add(showPasswordCheckBox);
+      pfxFileGroup.Controls.Add(pfxPasswordLabel);
+      pfxFileGroup.Controls.Add(pfxPathTextBox);
+      pfxFileGroup.Controls.Add(this.pfxPasswordTextBox);
+      pfxFileGroup.Controls.Add(pfxOpenButton);
+      pfxFileGroup.Controls.Add(pfxLocationLabel);
       pfxFileGroup.Location = new System.Drawing.Point(3, 3);
       pfxFileGroup.Name = "kR";
       pfxFileGroup.Size = new System.Drawing.Size(574, 74);
@@ -577,8 +577,8 @@ namespace CertificateSelector {
       // 
       // pemTab
       // 
-      this.pemTab.Controls.Add((Control)this.pemFileGroup);
-      this.pemTab.Controls.Add((Control)pemKeyGroup);
+      this.pemTab.Controls.Add(this.pemFileGroup);
+      this.pemTab.Controls.Add(pemKeyGroup);
       this.pemTab.Location = new System.Drawing.Point(4, 22);
       this.pemTab.Name = "F";
       this.pemTab.Size = new System.Drawing.Size(580, 290);
@@ -588,12 +588,12 @@ namespace CertificateSelector {
       // pemFileGroup
       // 
       this.pemFileGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
-      this.pemFileGroup.Controls.Add((Control)pemPasswordLabel);
-      this.pemFileGroup.Controls.Add((Control)this.pemPasswordTextBox);
-      this.pemFileGroup.Controls.Add((Control)this.pemLocationLabel); 
-      this.pemFileGroup.Controls.Add((Control)pemOpenButton);
-      this.pemFileGroup.Controls.Add((Control)pemPathTextBox);
-      this.pemFileGroup.Controls.Add((Control)pemBrowseButton);
+      this.pemFileGroup.Controls.Add(pemPasswordLabel);
+      this.pemFileGroup.Controls.Add(this.pemPasswordTextBox);
+      this.pemFileGroup.Controls.Add(this.pemLocationLabel); 
+      this.pemFileGroup.Controls.Add(pemOpenButton);
+      this.pemFileGroup.Controls.Add(pemPathTextBox);
+      this.pemFileGroup.Controls.Add(pemBrowseButton);
       this.pemFileGroup.Location = new System.Drawing.Point(3, 3);
       this.pemFileGroup.Name = "bg";
       this.pemFileGroup.Size = new System.Drawing.Size(574, 74);
@@ -657,7 +657,7 @@ namespace CertificateSelector {
       // pemKeyGroup
       // 
       pemKeyGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-      pemKeyGroup.Controls.Add((Control)pemKeyTextBox);
+      pemKeyGroup.Controls.Add(pemKeyTextBox);
       pemKeyGroup.Location = new System.Drawing.Point(3, 83);
       pemKeyGroup.Name = "kF";
       pemKeyGroup.Size = new System.Drawing.Size(574, 204);
@@ -678,8 +678,8 @@ namespace CertificateSelector {
       // 
       // ppkTab
       // 
-      ppkTab.Controls.Add((Control)ppkFileGroup);
-      ppkTab.Controls.Add((Control)ppkKeyGroup);
+      ppkTab.Controls.Add(ppkFileGroup);
+      ppkTab.Controls.Add(ppkKeyGroup);
       ppkTab.Location = new System.Drawing.Point(4, 22);
       ppkTab.Name = "m";
       ppkTab.Size = new System.Drawing.Size(580, 290);
@@ -689,12 +689,12 @@ namespace CertificateSelector {
       // ppkFileGroup
       // 
       ppkFileGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
-      ppkFileGroup.Controls.Add((Control)ppkPasswordLabel);
-      ppkFileGroup.Controls.Add((Control)this.ppkPasswordTextBox); 
-      ppkFileGroup.Controls.Add((Control)ppkLocationLabel);
-      ppkFileGroup.Controls.Add((Control)ppkOpenButton); 
-      ppkFileGroup.Controls.Add((Control)ppkPathTextBox);
-      ppkFileGroup.Controls.Add((Control)this.ppkBrowseButton);
+      ppkFileGroup.Controls.Add(ppkPasswordLabel);
+      ppkFileGroup.Controls.Add(this.ppkPasswordTextBox); 
+      ppkFileGroup.Controls.Add(ppkLocationLabel);
+      ppkFileGroup.Controls.Add(ppkOpenButton); 
+      ppkFileGroup.Controls.Add(ppkPathTextBox);
+      ppkFileGroup.Controls.Add(this.ppkBrowseButton);
       ppkFileGroup.Location = new System.Drawing.Point(3, 3);
       ppkFileGroup.Name = "bR";
       ppkFileGroup.Size = new System.Drawing.Size(574, 74);
@@ -757,7 +757,7 @@ namespace CertificateSelector {
       // ppkKeyGroup
       // 
       ppkKeyGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-      ppkKeyGroup.Controls.Add((Control)ppkKeyTextBox);
+      ppkKeyGroup.Controls.Add(ppkKeyTextBox);
       ppkKeyGroup.Location = new System.Drawing.Point(3, 83);
       ppkKeyGroup.Name = "kl";
       ppkKeyGroup.Size = new System.Drawing.Size(574, 204);
@@ -778,8 +778,8 @@ namespace CertificateSelector {
       // 
       // publicKeyTab
       // 
-      publicKeyTab.Controls.Add((Control)publicKeyDataGroup);
-      publicKeyTab.Controls.Add((Control)publicKeyGroup);
+      publicKeyTab.Controls.Add(publicKeyDataGroup);
+      publicKeyTab.Controls.Add(publicKeyGroup);
       publicKeyTab.Location = new System.Drawing.Point(4, 22);
       publicKeyTab.Name = "l";
       publicKeyTab.Size = new System.Drawing.Size(580, 290);
@@ -789,7 +789,7 @@ namespace CertificateSelector {
       // publicKeyDataGroup
       // 
       publicKeyDataGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-      publicKeyDataGroup.Controls.Add((Control)publicKeyDataTextBox);
+      publicKeyDataGroup.Controls.Add(publicKeyDataTextBox);
       publicKeyDataGroup.Location = new System.Drawing.Point(3, 55);
       publicKeyDataGroup.Name = "kH";
       publicKeyDataGroup.Size = new System.Drawing.Size(574, 232);
@@ -815,9 +815,9 @@ namespace CertificateSelector {
       // publicKeyGroup
       // 
       publicKeyGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
-      publicKeyGroup.Controls.Add((Control)publicKeyOpenButton);
-      publicKeyGroup.Controls.Add((Control)publicKeyPathTextBox);
-      publicKeyGroup.Controls.Add((Control)publicKeyBrowseButton);
+      publicKeyGroup.Controls.Add(publicKeyOpenButton);
+      publicKeyGroup.Controls.Add(publicKeyPathTextBox);
+      publicKeyGroup.Controls.Add(publicKeyBrowseButton);
       publicKeyGroup.Location = new System.Drawing.Point(3, 3);
       publicKeyGroup.Name = "kc";
       publicKeyGroup.Size = new System.Drawing.Size(574, 46);
@@ -855,8 +855,8 @@ namespace CertificateSelector {
       // 
       // sshPublicKeyTab
       // 
-      sshPublicKeyTab.Controls.Add((Control)this.sshKeyGroup);
-      sshPublicKeyTab.Controls.Add((Control)sshKeyDataGroup);
+      sshPublicKeyTab.Controls.Add(this.sshKeyGroup);
+      sshPublicKeyTab.Controls.Add(sshKeyDataGroup);
       sshPublicKeyTab.Location = new System.Drawing.Point(4, 22);
       sshPublicKeyTab.Name = "P";
       sshPublicKeyTab.Size = new System.Drawing.Size(580, 290);
@@ -866,7 +866,7 @@ namespace CertificateSelector {
       // sshKeyDataGroup
       // 
       sshKeyDataGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-      sshKeyDataGroup.Controls.Add((Control)sshKeyDataTextBox);
+      sshKeyDataGroup.Controls.Add(sshKeyDataTextBox);
       sshKeyDataGroup.Location = new System.Drawing.Point(3, 55);
       sshKeyDataGroup.Name = "bH";
       sshKeyDataGroup.Size = new System.Drawing.Size(574, 232);
@@ -890,9 +890,9 @@ namespace CertificateSelector {
       // sshKeyGroup
       // 
       this.sshKeyGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
-      this.sshKeyGroup.Controls.Add((Control)this.sshOpenButton);
-      this.sshKeyGroup.Controls.Add((Control)this.sshPathTextBox);
-      this.sshKeyGroup.Controls.Add((Control)this.sshBrowseButton);
+      this.sshKeyGroup.Controls.Add(this.sshOpenButton);
+      this.sshKeyGroup.Controls.Add(this.sshPathTextBox);
+      this.sshKeyGroup.Controls.Add(this.sshBrowseButton);
       this.sshKeyGroup.Location = new System.Drawing.Point(3, 3);
       this.sshKeyGroup.Name = "bc";
       this.sshKeyGroup.Size = new System.Drawing.Size(574, 46);
@@ -930,13 +930,13 @@ namespace CertificateSelector {
       // 
       // CertificateSelectorForm
       // 
-      AcceptButton = (IButtonControl)okButton;
-      CancelButton = (IButtonControl)cancelButton;
+      AcceptButton = okButton;
+      CancelButton = cancelButton;
       ClientSize = new System.Drawing.Size(612, 369);
-      this.Controls.Add((Control)mainTabControl);
-      this.Controls.Add((Control)okButton);
-      this.Controls.Add((Control)clearButton);
-      this.Controls.Add((Control)cancelButton);
+      this.Controls.Add(mainTabControl);
+      this.Controls.Add(okButton);
+      this.Controls.Add(clearButton);
+      this.Controls.Add(cancelButton);
       FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
       this.Name = "CertificateSelectorForm";
       StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;

@@ -54,13 +54,13 @@ namespace CertificateSelector {
       // 
       // PasswordPromptDialog
       // 
-      AcceptButton = (IButtonControl)okButton;
-      CancelButton = (IButtonControl)cancelButton;
+      AcceptButton = okButton;
+      CancelButton = cancelButton;
       ClientSize = new System.Drawing.Size(300, 79);
-      this.Controls.Add((Control)passwordLabel);
-      this.Controls.Add((Control)passwordTextBox);
-      this.Controls.Add((Control)okButton);
-      this.Controls.Add((Control)cancelButton);
+      this.Controls.Add(passwordLabel);
+      this.Controls.Add(passwordTextBox);
+      this.Controls.Add(okButton);
+      this.Controls.Add(cancelButton);
       FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
       this.Name = "PasswordPromptDialog";
       StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;

@@ -77,15 +77,15 @@ namespace CertificateSelector {
       // 
       // UserChangeDialog
       // 
-      AcceptButton = (IButtonControl)okButton;
-      CancelButton = (IButtonControl)cancelButton;
+      AcceptButton = okButton;
+      CancelButton = cancelButton;
       ClientSize = new System.Drawing.Size(300, 105);
-      this.Controls.Add((Control)accountLabel);
-      this.Controls.Add((Control)accountTextBox);
-      this.Controls.Add((Control)passwordLabel);
-      this.Controls.Add((Control)passwordTextBox);
-      this.Controls.Add((Control)okButton);
-      this.Controls.Add((Control)cancelButton);
+      this.Controls.Add(accountLabel);
+      this.Controls.Add(accountTextBox);
+      this.Controls.Add(passwordLabel);
+      this.Controls.Add(passwordTextBox);
+      this.Controls.Add(okButton);
+      this.Controls.Add(cancelButton);
       FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
       this.Name = "UserChangeDialog";
       StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
