@@ -225,7 +225,7 @@ namespace CertificateSelector {
       cancelButton.Anchor = (AnchorStyles)(AnchorStyles.Bottom | AnchorStyles.Right);
       cancelButton.DialogResult = DialogResult.Cancel;
       cancelButton.Location = new System.Drawing.Point(525, 334);
-      cancelButton.Name = "d";
+      cancelButton.Name = "cancelButton";
       cancelButton.Size = new System.Drawing.Size(75, 23);
       cancelButton.TabIndex = 6;
       cancelButton.Text = "Cancel";
@@ -235,7 +235,7 @@ namespace CertificateSelector {
       okButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
       okButton.DialogResult = DialogResult.OK;
       okButton.Location = new System.Drawing.Point(444, 334);
-      okButton.Name = "v";
+      okButton.Name = "okButton";
       okButton.Size = new System.Drawing.Size(75, 23);
       okButton.TabIndex = 5;
       okButton.Text = "OK";
@@ -245,7 +245,7 @@ namespace CertificateSelector {
       // 
       clearButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
       clearButton.Location = new System.Drawing.Point(12, 334);
-      clearButton.Name = "X";
+      clearButton.Name = "clearButton";
       clearButton.Size = new System.Drawing.Size(75, 23);
       clearButton.TabIndex = 6;
       clearButton.Text = "Clear";
@@ -266,7 +266,7 @@ namespace CertificateSelector {
       mainTabControl.Controls.Add(publicKeyTab);
       mainTabControl.Controls.Add(sshPublicKeyTab);
       mainTabControl.Location = new System.Drawing.Point(12, 12);
-      mainTabControl.Name = "i";
+      mainTabControl.Name = "mainTabControl";
       mainTabControl.SelectedIndex = 0;
       mainTabControl.Size = new System.Drawing.Size(588, 316);
       mainTabControl.TabIndex = 7;
@@ -277,7 +277,7 @@ namespace CertificateSelector {
       systemStoreTab.Controls.Add(systemCertificatesGroup);
       systemStoreTab.Controls.Add(this.systemStoreGroup);
       systemStoreTab.Location = new System.Drawing.Point(4, 22);
-      systemStoreTab.Name = "j";
+      systemStoreTab.Name = "systemStoreTab";
       systemStoreTab.Size = new System.Drawing.Size(580, 290);
       systemStoreTab.TabIndex = 0;
       systemStoreTab.Text = "System Store";
@@ -290,7 +290,7 @@ namespace CertificateSelector {
                              AnchorStyles.Right;
       systemCertificatesGroup.Controls.Add(this.systemCertificatesList);
       systemCertificatesGroup.Location = new System.Drawing.Point(3, 55);
-      systemCertificatesGroup.Name = "H";
+      systemCertificatesGroup.Name = "systemCertificatesGroup";
       systemCertificatesGroup.Size = new System.Drawing.Size(574, 232);
       systemCertificatesGroup.TabIndex = 1;
       systemCertificatesGroup.TabStop = false;
@@ -309,7 +309,7 @@ namespace CertificateSelector {
             this.systemIssuedByHeader,
             systemExpirationHeader});
       this.systemCertificatesList.Location = new System.Drawing.Point(6, 19);
-      this.systemCertificatesList.Name = "c";
+      this.systemCertificatesList.Name = "systemCertificatesList";
       this.systemCertificatesList.MultiSelect = false;
       this.systemCertificatesList.HideSelection = false;
       this.systemCertificatesList.FullRowSelect = true;
@@ -339,7 +339,7 @@ namespace CertificateSelector {
                       AnchorStyles.Left | AnchorStyles.Right;
       this.systemStoreGroup.Controls.Add(systemStoreComboBox);
       this.systemStoreGroup.Location = new System.Drawing.Point(3, 3);
-      this.systemStoreGroup.Name = "Y";
+      this.systemStoreGroup.Name = "systemStoreGroup";
       this.systemStoreGroup.Size = new System.Drawing.Size(574, 46);
       this.systemStoreGroup.TabIndex = 0;
       this.systemStoreGroup.TabStop = false;
@@ -350,7 +350,7 @@ namespace CertificateSelector {
       systemStoreComboBox.Anchor = (AnchorStyles)AnchorStyles.Top |
                              AnchorStyles.Left | AnchorStyles.Right;
       systemStoreComboBox.Location = new System.Drawing.Point(6, 19);
-      systemStoreComboBox.Name = "q";
+      systemStoreComboBox.Name = "systemStoreComboBox";
       systemStoreComboBox.Size = new System.Drawing.Size(562, 21);
       systemStoreComboBox.TabIndex = 0;
       systemStoreComboBox.SelectedIndexChanged += new System.EventHandler(this.OnSystemStoreChanged);
@@ -361,7 +361,7 @@ namespace CertificateSelector {
       userStoreTab.Controls.Add(userCertificatesGroup);
       userStoreTab.Controls.Add(userStoreGroup);
       userStoreTab.Location = new System.Drawing.Point(4, 22);
-      userStoreTab.Name = "R";
+      userStoreTab.Name = "userStoreTab";
       userStoreTab.Size = new System.Drawing.Size(580, 290);
       userStoreTab.TabIndex = 1;
       userStoreTab.Text = "User Store";
@@ -372,7 +372,7 @@ namespace CertificateSelector {
       userAccountGroup.Controls.Add(currentUserLabel);
       userAccountGroup.Controls.Add(this.changeUserButton); 
       userAccountGroup.Location = new System.Drawing.Point(329, 3);
-      userAccountGroup.Name = "kN";
+      userAccountGroup.Name = "userAccountGroup";
       userAccountGroup.Size = new System.Drawing.Size(248, 46);
       userAccountGroup.TabIndex = 1;
       userAccountGroup.TabStop = false;
@@ -382,7 +382,7 @@ namespace CertificateSelector {
       // 
       currentUserLabel.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
       currentUserLabel.Location = new System.Drawing.Point(6, 22);
-      currentUserLabel.Name = "bk";
+      currentUserLabel.Name = "currentUserLabel";
       currentUserLabel.Size = new System.Drawing.Size(155, 18);
       currentUserLabel.TabIndex = 0; 
       currentUserLabel.Text = "Current User";
@@ -390,7 +390,7 @@ namespace CertificateSelector {
       // changeUserButton
       // 
       this.changeUserButton.Location = new System.Drawing.Point(167, 17);
-      this.changeUserButton.Name = "bb"; 
+      this.changeUserButton.Name = "changeUserButton"; 
       this.changeUserButton.Size = new System.Drawing.Size(75, 23);
       this.changeUserButton.TabIndex = 1;
       this.changeUserButton.Text = "Change...";
@@ -401,7 +401,7 @@ namespace CertificateSelector {
       userCertificatesGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
       userCertificatesGroup.Controls.Add(userCertificatesList);
       userCertificatesGroup.Location = new System.Drawing.Point(3, 55);
-      userCertificatesGroup.Name = "kT";
+      userCertificatesGroup.Name = "userCertificatesGroup";
       userCertificatesGroup.Size = new System.Drawing.Size(574, 232);
       userCertificatesGroup.TabIndex = 2;
       userCertificatesGroup.TabStop = false;
@@ -412,7 +412,7 @@ namespace CertificateSelector {
       userCertificatesList.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
       userCertificatesList.Columns.AddRange(new ColumnHeader[] { userIssuedToHeader, userIssuedByHeader, userExpirationHeader});
       userCertificatesList.Location = new System.Drawing.Point(6, 19);
-      userCertificatesList.Name = "kk";
+      userCertificatesList.Name = "userCertificatesList";
       userCertificatesList.MultiSelect = false;
       userCertificatesList.HideSelection = false;
       userCertificatesList.FullRowSelect = true;
@@ -441,7 +441,7 @@ namespace CertificateSelector {
       userStoreGroup.Anchor = (AnchorStyles)AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
       userStoreGroup.Controls.Add(userStoreComboBox);
       userStoreGroup.Location = new System.Drawing.Point(3, 3);
-      userStoreGroup.Name = "ke";
+      userStoreGroup.Name = "userStoreGroup";
       userStoreGroup.Size = new System.Drawing.Size(320, 46);
       userStoreGroup.TabIndex = 0;
       userStoreGroup.TabStop = false;
@@ -451,7 +451,7 @@ namespace CertificateSelector {
       // 
       userStoreComboBox.Anchor = (AnchorStyles)(AnchorStyles.Top| AnchorStyles.Left | AnchorStyles.Right);
       userStoreComboBox.Location = new System.Drawing.Point(6, 19);
-      userStoreComboBox.Name = "kg";
+      userStoreComboBox.Name = "userStoreComboBox";
       userStoreComboBox.Size = new System.Drawing.Size(308, 21);
       userStoreComboBox.TabIndex = 0;
       userStoreComboBox.SelectedIndexChanged += new System.EventHandler(this.OnUserStoreChanged);
@@ -461,7 +461,7 @@ namespace CertificateSelector {
       pfxTab.Controls.Add(pfxCertificatesGroup);
       pfxTab.Controls.Add(pfxFileGroup);
       pfxTab.Location = new System.Drawing.Point(4, 22);
-      pfxTab.Name = "O";
+      pfxTab.Name = "pfxTab";
       pfxTab.Size = new System.Drawing.Size(580, 290);
       pfxTab.TabIndex = 2;
       pfxTab.Text = "PFX File";
@@ -471,7 +471,7 @@ namespace CertificateSelector {
       pfxCertificatesGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
       pfxCertificatesGroup.Controls.Add(pfxCertificatesList);
       pfxCertificatesGroup.Location = new System.Drawing.Point(3, 83);
-      pfxCertificatesGroup.Name = "kd";
+      pfxCertificatesGroup.Name = "pfxCertificatesGroup";
       pfxCertificatesGroup.Size = new System.Drawing.Size(574, 204);
       pfxCertificatesGroup.TabIndex = 1;
       pfxCertificatesGroup.TabStop = false;
@@ -482,7 +482,7 @@ namespace CertificateSelector {
       pfxCertificatesList.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
       pfxCertificatesList.Columns.AddRange(new ColumnHeader[] {pfxIssuedToHeader, pfxIssuedByHeader, pfxExpirationHeader});
       pfxCertificatesList.Location = new System.Drawing.Point(6, 19);
-      pfxCertificatesList.Name = "kv";
+      pfxCertificatesList.Name = "pfxCertificatesList";
       pfxCertificatesList.MultiSelect = false;
       pfxCertificatesList.HideSelection = false;
       pfxCertificatesList.FullRowSelect = true;
@@ -516,7 +516,7 @@ namespace CertificateSelector {
       pfxFileGroup.Controls.Add(pfxOpenButton);
       pfxFileGroup.Controls.Add(pfxLocationLabel);
       pfxFileGroup.Location = new System.Drawing.Point(3, 3);
-      pfxFileGroup.Name = "kR";
+      pfxFileGroup.Name = "pfxFileGroup";
       pfxFileGroup.Size = new System.Drawing.Size(574, 74);
       pfxFileGroup.TabIndex = 0;
       pfxFileGroup.TabStop = false;
@@ -526,7 +526,7 @@ namespace CertificateSelector {
       // 
       showPasswordCheckBox.AutoSize = true;
       showPasswordCheckBox.Location = new System.Drawing.Point(466, 49);
-      showPasswordCheckBox.Name = "k";
+      showPasswordCheckBox.Name = "showPasswordCheckBox";
       showPasswordCheckBox.Size = new System.Drawing.Size(102, 17);
       showPasswordCheckBox.TabIndex = 5;
       showPasswordCheckBox.Text = "Show Password";
@@ -536,7 +536,7 @@ namespace CertificateSelector {
       // pfxPasswordLabel
       // 
       pfxPasswordLabel.Location = new System.Drawing.Point(6, 50);
-      pfxPasswordLabel.Name = "bS";
+      pfxPasswordLabel.Name = "pfxPasswordLabel";
       pfxPasswordLabel.Size = new System.Drawing.Size(120, 13);
       pfxPasswordLabel.TabIndex = 3;
       pfxPasswordLabel.Text = "Password (Optional):";
@@ -545,14 +545,14 @@ namespace CertificateSelector {
       // 
       pfxPathTextBox.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
       pfxPathTextBox.Location = new System.Drawing.Point(132, 18);
-      pfxPathTextBox.Name = "kY";
+      pfxPathTextBox.Name = "pfxPathTextBox";
       pfxPathTextBox.Size = new System.Drawing.Size(328, 20);
       pfxPathTextBox.TabIndex = 1;
       // 
       // pfxPasswordTextBox
       // 
       this.pfxPasswordTextBox.Location = new System.Drawing.Point(132, 47);
-      this.pfxPasswordTextBox.Name = "bu";
+      this.pfxPasswordTextBox.Name = "pfxPasswordTextBox";
       this.pfxPasswordTextBox.Size = new System.Drawing.Size(328, 20);
       this.pfxPasswordTextBox.TabIndex = 4;
       this.pfxPasswordTextBox.UseSystemPasswordChar = true;
@@ -561,7 +561,7 @@ namespace CertificateSelector {
       // 
       pfxOpenButton.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Right);
       pfxOpenButton.Location = new System.Drawing.Point(466, 16);
-      pfxOpenButton.Name = "kO";
+      pfxOpenButton.Name = "pfxOpenButton";
       pfxOpenButton.Size = new System.Drawing.Size(75, 23);
       pfxOpenButton.TabIndex = 2;
       pfxOpenButton.Text = "Open";
@@ -570,7 +570,7 @@ namespace CertificateSelector {
       // pfxLocationLabel
       // 
       pfxLocationLabel.Location = new System.Drawing.Point(6, 21);
-      pfxLocationLabel.Name = "be";
+      pfxLocationLabel.Name = "pfxLocationLabel";
       pfxLocationLabel.Size = new System.Drawing.Size(120, 13);
       pfxLocationLabel.TabIndex = 0;
       pfxLocationLabel.Text = "PFX File Location:";
@@ -580,7 +580,7 @@ namespace CertificateSelector {
       this.pemTab.Controls.Add(this.pemFileGroup);
       this.pemTab.Controls.Add(pemKeyGroup);
       this.pemTab.Location = new System.Drawing.Point(4, 22);
-      this.pemTab.Name = "F";
+      this.pemTab.Name = "pemTab";
       this.pemTab.Size = new System.Drawing.Size(580, 290);
       this.pemTab.TabIndex = 3;
       this.pemTab.Text = "PEM";
@@ -595,7 +595,7 @@ namespace CertificateSelector {
       this.pemFileGroup.Controls.Add(pemPathTextBox);
       this.pemFileGroup.Controls.Add(pemBrowseButton);
       this.pemFileGroup.Location = new System.Drawing.Point(3, 3);
-      this.pemFileGroup.Name = "bg";
+      this.pemFileGroup.Name = "pemFileGroup";
       this.pemFileGroup.Size = new System.Drawing.Size(574, 74);
       this.pemFileGroup.TabIndex = 0;
       this.pemFileGroup.TabStop = false;
@@ -604,7 +604,7 @@ namespace CertificateSelector {
       // pemPasswordLabel
       // 
       pemPasswordLabel.Location = new System.Drawing.Point(6, 50);
-      pemPasswordLabel.Name = "bN";
+      pemPasswordLabel.Name = "pemPasswordLabel";
       pemPasswordLabel.Size = new System.Drawing.Size(120, 13);
       pemPasswordLabel.TabIndex = 3;
       pemPasswordLabel.Text = "Password (Optional):";
@@ -612,7 +612,7 @@ namespace CertificateSelector {
       // pemPasswordTextBox
       // 
       this.pemPasswordTextBox.Location = new System.Drawing.Point(132, 47);
-      this.pemPasswordTextBox.Name = "bd";
+      this.pemPasswordTextBox.Name = "pemPasswordTextBox";
       this.pemPasswordTextBox.Size = new System.Drawing.Size(200, 20);
       this.pemPasswordTextBox.TabIndex = 4;
       this.pemPasswordTextBox.UseSystemPasswordChar = true;
@@ -620,7 +620,7 @@ namespace CertificateSelector {
       // pemLocationLabel 
       // 
       this.pemLocationLabel.Location = new System.Drawing.Point(6, 21);
-      this.pemLocationLabel.Name = "bv";
+      this.pemLocationLabel.Name = "pemLocationLabel";
       this.pemLocationLabel.Size = new System.Drawing.Size(120, 13);
       this.pemLocationLabel.TabIndex = 0;
       this.pemLocationLabel.Text = "PEM File Location:";      
@@ -640,7 +640,7 @@ namespace CertificateSelector {
       pemPathTextBox.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left
            | AnchorStyles.Right);
       pemPathTextBox.Location = new System.Drawing.Point(132, 18);
-      pemPathTextBox.Name = "bi";
+      pemPathTextBox.Name = "pemPathTextBox";
       pemPathTextBox.Size = new System.Drawing.Size(355, 20);
       pemPathTextBox.TabIndex = 1;
       // 
@@ -659,7 +659,7 @@ namespace CertificateSelector {
       pemKeyGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
       pemKeyGroup.Controls.Add(pemKeyTextBox);
       pemKeyGroup.Location = new System.Drawing.Point(3, 83);
-      pemKeyGroup.Name = "kF";
+      pemKeyGroup.Name = "pemKeyGroup";
       pemKeyGroup.Size = new System.Drawing.Size(574, 204);
       pemKeyGroup.TabIndex = 1;
       pemKeyGroup.TabStop = false;
@@ -671,7 +671,7 @@ namespace CertificateSelector {
       pemKeyTextBox.Font = new System.Drawing.Font("Courier New", 8.25F);
       pemKeyTextBox.Location = new System.Drawing.Point(6, 19);
       pemKeyTextBox.Multiline = true;
-      pemKeyTextBox.Name = "km";
+      pemKeyTextBox.Name = "pemKeyTextBox";
       pemKeyTextBox.ScrollBars = System.Windows.Forms.ScrollBars.Both;
       pemKeyTextBox.Size = new System.Drawing.Size(562, 179);
       pemKeyTextBox.TabIndex = 0;
@@ -681,7 +681,7 @@ namespace CertificateSelector {
       ppkTab.Controls.Add(ppkFileGroup);
       ppkTab.Controls.Add(ppkKeyGroup);
       ppkTab.Location = new System.Drawing.Point(4, 22);
-      ppkTab.Name = "m";
+      ppkTab.Name = "ppkTab";
       ppkTab.Size = new System.Drawing.Size(580, 290);
       ppkTab.TabIndex = 3;
       ppkTab.Text = "PPK";
@@ -696,7 +696,7 @@ namespace CertificateSelector {
       ppkFileGroup.Controls.Add(ppkPathTextBox);
       ppkFileGroup.Controls.Add(this.ppkBrowseButton);
       ppkFileGroup.Location = new System.Drawing.Point(3, 3);
-      ppkFileGroup.Name = "bR";
+      ppkFileGroup.Name = "ppkFileGroup";
       ppkFileGroup.Size = new System.Drawing.Size(574, 74);
       ppkFileGroup.TabIndex = 0;
       ppkFileGroup.TabStop = false;
@@ -705,7 +705,7 @@ namespace CertificateSelector {
       // ppkPasswordLabel
       // 
       ppkPasswordLabel.Location = new System.Drawing.Point(6, 50);
-      ppkPasswordLabel.Name = "bO";
+      ppkPasswordLabel.Name = "ppkPasswordLabel";
       ppkPasswordLabel.Size = new System.Drawing.Size(120, 13);
       ppkPasswordLabel.TabIndex = 3;
       ppkPasswordLabel.Text = "Password (Optional):";
@@ -713,7 +713,7 @@ namespace CertificateSelector {
       // ppkPasswordTextBox
       // 
       this.ppkPasswordTextBox.Location = new System.Drawing.Point(132, 47);
-      this.ppkPasswordTextBox.Name = "bF";
+      this.ppkPasswordTextBox.Name = "ppkPasswordTextBox";
       this.ppkPasswordTextBox.Size = new System.Drawing.Size(200, 20);
       this.ppkPasswordTextBox.TabIndex = 4;
       this.ppkPasswordTextBox.UseSystemPasswordChar = true;
@@ -721,7 +721,7 @@ namespace CertificateSelector {
       // ppkLocationLabel
       // 
       ppkLocationLabel.Location = new System.Drawing.Point(6, 21);
-      ppkLocationLabel.Name = "bm";
+      ppkLocationLabel.Name = "ppkLocationLabel";
       ppkLocationLabel.Size = new System.Drawing.Size(120, 13);
       ppkLocationLabel.TabIndex = 0;
       ppkLocationLabel.Text = "PPK File Location:";
@@ -740,7 +740,7 @@ namespace CertificateSelector {
       // 
       ppkPathTextBox.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
       ppkPathTextBox.Location = new System.Drawing.Point(132, 18);
-      ppkPathTextBox.Name = "bP";
+      ppkPathTextBox.Name = "ppkPathTextBox";
       ppkPathTextBox.Size = new System.Drawing.Size(355, 20);
       ppkPathTextBox.TabIndex = 1;
       // 
@@ -759,7 +759,7 @@ namespace CertificateSelector {
       ppkKeyGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
       ppkKeyGroup.Controls.Add(ppkKeyTextBox);
       ppkKeyGroup.Location = new System.Drawing.Point(3, 83);
-      ppkKeyGroup.Name = "kl";
+      ppkKeyGroup.Name = "ppkKeyGroup";
       ppkKeyGroup.Size = new System.Drawing.Size(574, 204);
       ppkKeyGroup.TabIndex = 1;
       ppkKeyGroup.TabStop = false;
@@ -771,7 +771,7 @@ namespace CertificateSelector {
       ppkKeyTextBox.Font = new System.Drawing.Font("Courier New", 8.25F);
       ppkKeyTextBox.Location = new System.Drawing.Point(6, 19);
       ppkKeyTextBox.Multiline = true;
-      ppkKeyTextBox.Name = "kP";
+      ppkKeyTextBox.Name = "ppkKeyTextBox";
       ppkKeyTextBox.ScrollBars = System.Windows.Forms.ScrollBars.Both;
       ppkKeyTextBox.Size = new System.Drawing.Size(562, 179);
       ppkKeyTextBox.TabIndex = 0;
@@ -781,7 +781,7 @@ namespace CertificateSelector {
       publicKeyTab.Controls.Add(publicKeyDataGroup);
       publicKeyTab.Controls.Add(publicKeyGroup);
       publicKeyTab.Location = new System.Drawing.Point(4, 22);
-      publicKeyTab.Name = "l";
+      publicKeyTab.Name = "publicKeyTab";
       publicKeyTab.Size = new System.Drawing.Size(580, 290);
       publicKeyTab.TabIndex = 4;
       publicKeyTab.Text = "Public Key / Certificate";
@@ -791,7 +791,7 @@ namespace CertificateSelector {
       publicKeyDataGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
       publicKeyDataGroup.Controls.Add(publicKeyDataTextBox);
       publicKeyDataGroup.Location = new System.Drawing.Point(3, 55);
-      publicKeyDataGroup.Name = "kH";
+      publicKeyDataGroup.Name = "publicKeyDataGroup";
       publicKeyDataGroup.Size = new System.Drawing.Size(574, 232);
       publicKeyDataGroup.TabIndex = 1;
       publicKeyDataGroup.TabStop = false;
@@ -806,7 +806,7 @@ namespace CertificateSelector {
                                           (System.Byte)(0));
       publicKeyDataTextBox.Location = new System.Drawing.Point(6, 19);
       publicKeyDataTextBox.Multiline = true;
-      publicKeyDataTextBox.Name = "kq";
+      publicKeyDataTextBox.Name = "publicKeyDataTextBox";
       publicKeyDataTextBox.ScrollBars = System.Windows.Forms.ScrollBars.Both;
       publicKeyDataTextBox.Size = new System.Drawing.Size(562, 207);
       publicKeyDataTextBox.TabIndex = 0;
@@ -819,7 +819,7 @@ namespace CertificateSelector {
       publicKeyGroup.Controls.Add(publicKeyPathTextBox);
       publicKeyGroup.Controls.Add(publicKeyBrowseButton);
       publicKeyGroup.Location = new System.Drawing.Point(3, 3);
-      publicKeyGroup.Name = "kc";
+      publicKeyGroup.Name = "publicKeyGroup";
       publicKeyGroup.Size = new System.Drawing.Size(574, 46);
       publicKeyGroup.TabIndex = 0;
       publicKeyGroup.TabStop = false;
@@ -829,7 +829,7 @@ namespace CertificateSelector {
       // 
       publicKeyOpenButton.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Right);
       publicKeyOpenButton.Location = new System.Drawing.Point(493, 17);
-      publicKeyOpenButton.Name = "kW";
+      publicKeyOpenButton.Name = "publicKeyOpenButton";
       publicKeyOpenButton.Size = new System.Drawing.Size(75, 23);
       publicKeyOpenButton.TabIndex = 2;
       publicKeyOpenButton.Text = "Open";
@@ -839,7 +839,7 @@ namespace CertificateSelector {
       // 
       publicKeyPathTextBox.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
       publicKeyPathTextBox.Location = new System.Drawing.Point(6, 19);
-      publicKeyPathTextBox.Name = "kZ";
+      publicKeyPathTextBox.Name = "publicKeyPathTextBox";
       publicKeyPathTextBox.Size = new System.Drawing.Size(400, 20);
       publicKeyPathTextBox.TabIndex = 0;
       // 
@@ -847,7 +847,7 @@ namespace CertificateSelector {
       // 
       publicKeyBrowseButton.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Right);
       publicKeyBrowseButton.Location = new System.Drawing.Point(412, 17);
-      publicKeyBrowseButton.Name = "kA";
+      publicKeyBrowseButton.Name = "publicKeyBrowseButton";
       publicKeyBrowseButton.Size = new System.Drawing.Size(75, 23);
       publicKeyBrowseButton.TabIndex = 1;
       publicKeyBrowseButton.Text = "Browse...";
@@ -858,7 +858,7 @@ namespace CertificateSelector {
       sshPublicKeyTab.Controls.Add(this.sshKeyGroup);
       sshPublicKeyTab.Controls.Add(sshKeyDataGroup);
       sshPublicKeyTab.Location = new System.Drawing.Point(4, 22);
-      sshPublicKeyTab.Name = "P";
+      sshPublicKeyTab.Name = "sshPublicKeyTab";
       sshPublicKeyTab.Size = new System.Drawing.Size(580, 290);
       sshPublicKeyTab.TabIndex = 5;
       sshPublicKeyTab.Text = "SSH Public Key";
@@ -868,7 +868,7 @@ namespace CertificateSelector {
       sshKeyDataGroup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
       sshKeyDataGroup.Controls.Add(sshKeyDataTextBox);
       sshKeyDataGroup.Location = new System.Drawing.Point(3, 55);
-      sshKeyDataGroup.Name = "bH";
+      sshKeyDataGroup.Name = "sshKeyDataGroup";
       sshKeyDataGroup.Size = new System.Drawing.Size(574, 232);
       sshKeyDataGroup.TabIndex = 1;
       sshKeyDataGroup.TabStop = false;
@@ -881,7 +881,7 @@ namespace CertificateSelector {
                                           System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
       sshKeyDataTextBox.Location = new System.Drawing.Point(6, 19);
       sshKeyDataTextBox.Multiline = true;
-      sshKeyDataTextBox.Name = "bq";
+      sshKeyDataTextBox.Name = "sshKeyDataTextBox";
       sshKeyDataTextBox.ScrollBars = System.Windows.Forms.ScrollBars.Both;
       sshKeyDataTextBox.Size = new System.Drawing.Size(562, 207);
       sshKeyDataTextBox.TabIndex = 0;
@@ -894,7 +894,7 @@ namespace CertificateSelector {
       this.sshKeyGroup.Controls.Add(this.sshPathTextBox);
       this.sshKeyGroup.Controls.Add(this.sshBrowseButton);
       this.sshKeyGroup.Location = new System.Drawing.Point(3, 3);
-      this.sshKeyGroup.Name = "bc";
+      this.sshKeyGroup.Name = "sshKeyGroup";
       this.sshKeyGroup.Size = new System.Drawing.Size(574, 46);
       this.sshKeyGroup.TabIndex = 0;
       this.sshKeyGroup.TabStop = false;
@@ -904,7 +904,7 @@ namespace CertificateSelector {
       // 
       this.sshOpenButton.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Right);
       this.sshOpenButton.Location = new System.Drawing.Point(493, 17);
-      this.sshOpenButton.Name = "bW";
+      this.sshOpenButton.Name = "sshOpenButton";
       this.sshOpenButton.Size = new System.Drawing.Size(75, 23);
       this.sshOpenButton.TabIndex = 2;
       this.sshOpenButton.Text = "Open";
@@ -914,7 +914,7 @@ namespace CertificateSelector {
       // 
       this.sshPathTextBox.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
       this.sshPathTextBox.Location = new System.Drawing.Point(6, 19);
-      this.sshPathTextBox.Name = "bZ";
+      this.sshPathTextBox.Name = "sshPathTextBox";
       this.sshPathTextBox.Size = new System.Drawing.Size(400, 20);
       this.sshPathTextBox.TabIndex = 0;
       // 
@@ -922,7 +922,7 @@ namespace CertificateSelector {
       // 
       this.sshBrowseButton.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Right);
       this.sshBrowseButton.Location = new System.Drawing.Point(412, 17);
-      this.sshBrowseButton.Name = "bA";
+      this.sshBrowseButton.Name = "sshBrowseButton";
       this.sshBrowseButton.Size = new System.Drawing.Size(75, 23);
       this.sshBrowseButton.TabIndex = 1;
       this.sshBrowseButton.Text = "Browse...";
