@@ -52,7 +52,7 @@ namespace PELLERIA.FACConsole.TransmissionService.CustomProcessModule.TS
 		/// Private and never called from this class; true only for the six listed codes, false for
 		/// any other value, including zero and negatives.
 		/// </summary>
-		private bool IsRecognizedStatusCodec(int status) {
+		private bool IsRecognizedStatusCode(int status) {
 			
 				switch (status)
 				{

@@ -18,7 +18,7 @@ namespace PELLERIA.TransmissionService.Windows.Service
         {
             InitializeComponent();
         }
-        private void serviceInstaller1_AfterInstall(object sender, InstallEventArgs e)
+        private void ProjectInstaller_AfterInstall(object sender, InstallEventArgs e)
         {
             // Starts the service as soon as it is installed; a failed start is swallowed so the
             // install still completes.
@@ -29,7 +29,7 @@ namespace PELLERIA.TransmissionService.Windows.Service
             }
             catch {}
         }
-        private void serviceInstaller1_BeforeUninstall(object sender, InstallEventArgs e)
+        private void ProjectInstaller_BeforeUninstall(object sender, InstallEventArgs e)
         {
            // Stops the service before removal; errors such as it already being stopped are ignored
            // so uninstall proceeds.
@@ -69,8 +69,8 @@ namespace PELLERIA.TransmissionService.Windows.Service
         "Eventlog"};
             this.serviceInstaller1.StartType = System.ServiceProcess.ServiceStartMode.Automatic;
             // Mono's installutil raises the events of this installer only, not of the ones it holds.
-            this.BeforeUninstall += new System.Configuration.Install.InstallEventHandler(this.serviceInstaller1_BeforeUninstall);
-            this.AfterInstall += new System.Configuration.Install.InstallEventHandler(this.serviceInstaller1_AfterInstall);
+            this.BeforeUninstall += new System.Configuration.Install.InstallEventHandler(this.ProjectInstaller_BeforeUninstall);
+            this.AfterInstall += new System.Configuration.Install.InstallEventHandler(this.ProjectInstaller_AfterInstall);
             // 
             // ProjectInstaller
             // 
