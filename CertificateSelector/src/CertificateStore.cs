@@ -47,7 +47,8 @@ namespace CertificateSelector {
       }
     }
 
-    // The store read last: each entry that ListCertificates() reports looks its certificate up in it again.
+    // The store read last: each entry that ListCertificates() reports looks its certificate up in it
+    // again.
     private static string loadedKey = null;
     private static X509Certificate2Collection loaded = null;
 

@@ -1,6 +1,7 @@
 namespace CertificateSelector {
   /// <summary>
-  /// A TextWriter over the stream that the derived class opens into stream; disposing it closes the stream.
+  /// A TextWriter over the stream that the derived class opens into the field stream; disposing it
+  /// closes the stream.
   /// </summary>
   internal abstract class StreamWriterBase : System.IO.TextWriter {
     protected System.IO.Stream stream;

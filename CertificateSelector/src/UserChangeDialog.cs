@@ -2,8 +2,8 @@ using System.Windows.Forms;
 
 namespace CertificateSelector {
   /// <summary>
-  /// Asks for the account whose stores are listed and its password: GetAccount() the account, GetPassword()
-  /// the password.
+  /// Asks for the account whose stores are listed and its password: GetAccount() the
+  /// account, GetPassword() the password.
   /// </summary>
   internal class UserChangeDialog : System.Windows.Forms.Form {
     protected System.Windows.Forms.Label accountLabel;
